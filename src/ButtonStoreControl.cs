@@ -1,4 +1,5 @@
 using UnityEngine;
+using Global;
 
 public class ButtonStoreControl : MonoBehaviour {
 	// Use this for initialization

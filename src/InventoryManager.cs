@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Xml;
 using UnityEngine;
 using UnityEngine.UI;
+using Global;
 
 public class InventoryManager : MonoBehaviour, IData {
     [Header("General")]
