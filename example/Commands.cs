@@ -1,0 +1,74 @@
+// The host's commands: what a player and the device do to the running game.
+using System;
+using System.Linq;
+using EngineHost;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public static class Commands
+	{
+		/// <summary>
+		/// click PATH | wait SECONDS | send PATH METHOD [TEXT] | pause | resume | offline | online | screen [PATH]
+		/// </summary>
+		public static void Run(string line)
+		{
+			string[] words = line.Trim().Split(' ', 2);
+			string rest = words.Length > 1 ? words[1].Trim() : string.Empty;
+			switch (words[0])
+			{
+				case "": break;
+				case "click":
+					GameObject target = GameObject.Find(rest);
+					if (!Engine.Click(target?.GetComponent<Button>()))
+						Console.WriteLine("> nothing to click at " + rest);
+					break;
+				case "wait": Engine.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
+				case "send":
+					string[] parts = rest.Split(' ', 3);
+					GameObject receiver = GameObject.Find(parts[0]);
+					if (receiver == null)
+						Console.WriteLine("> no object at " + parts[0]);
+					else
+						receiver.SendMessage(parts[1], parts.Length > 2 ? parts[2] : string.Empty);
+					break;
+				case "pause": Engine.Pause(true); break;
+				case "resume": Engine.Pause(false); break;
+				case "offline": Engine.Reachability = NetworkReachability.NotReachable; break;
+				case "online": Engine.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork; break;
+				case "screen": Console.Write(Screen(rest)); break;
+				default: Console.WriteLine("> unknown command: " + line); break;
+			}
+		}
+
+		/// <summary>
+		/// The active objects on screen, indented by depth, with their texts and buttons. Panels moved off
+		/// the screen are left out.
+		/// </summary>
+		public static string Screen(string path = "")
+		{
+			var text = new System.Text.StringBuilder();
+			foreach (GameObject root in string.IsNullOrEmpty(path) ? Engine.Scene().Where(g => g.transform.parent == null) : new[] { GameObject.Find(path) })
+				if (root != null)
+					Describe(root.transform, 0, text);
+			return text.ToString();
+		}
+
+		static void Describe(Transform t, int depth, System.Text.StringBuilder text)
+		{
+			if (!t.gameObject.activeInHierarchy || t.position.x > UnityEngine.Screen.width)
+				return;
+			text.Append(new string(' ', depth * 2)).Append(t.name);
+			Text label = t.GetComponent<Text>();
+			if (label != null && label.text != string.Empty)
+				text.Append(" \"").Append(label.text.Replace("\n", "\\n")).Append('"');
+			Button button = t.GetComponent<Button>();
+			if (button != null)
+				text.Append(button.interactable ? " [button]" : " [button, disabled]");
+			text.AppendLine();
+			for (int i = 0; i < t.childCount; i++)
+				Describe(t.GetChild(i), depth + 1, text);
+		}
+	}
+}
