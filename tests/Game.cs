@@ -1,0 +1,36 @@
+// Test helpers: saved data in the player's prefs, the host's scene and its commands.
+using EngineHost;
+using Host;
+using UnityEngine;
+
+public static class Game
+{
+	/// <summary>A saved artifact, its children in the positions ArtifactItem reads.</summary>
+	public static string Artifact(int id, string category, int level, string upgradeCost = "n", int currentCost = 1, string info = "")
+	{
+		return "<artifact id=\"" + id + "\"><name>Artifact " + id + "</name><image>artifact_" + id + "</image><category>" + category + "</category>"
+			+ "<influence>game</influence><effect /><symbol>%</symbol><description>" + category.ToLower() + "</description><maxlvl />"
+			+ "<upgradecost>" + upgradeCost + "</upgradecost><currentupgradecost>" + currentCost + "</currentupgradecost><currenteffect>0</currenteffect>"
+			+ "<currentlvl>" + level + "</currentlvl><optionalinfo>" + info + "</optionalinfo><currentdps>0</currentdps></artifact>";
+	}
+
+	public static void SaveArtifacts(params string[] artifacts)
+	{
+		PlayerPrefs.SetInt(Global.GlobalConstants.NUM_ARTIFACTS, artifacts.Length);
+		for (int i = 0; i < artifacts.Length; i++)
+			PlayerPrefs.SetString(Global.GlobalConstants.ART_ID + i, artifacts[i]);
+	}
+
+	/// <summary>Builds the host's scene and runs the commands; the game starts with the first wait.</summary>
+	public static void Start(params string[] settings) => Scene.Build(settings);
+
+	public static void Run(params string[] commands)
+	{
+		foreach (string command in commands)
+			Commands.Run(command);
+	}
+
+	public static T Find<T>(string path) => GameObject.Find(path).GetComponent<T>();
+
+	public static SkillController Skill(int index) => Find<SkillController>("Menu/UI/Bottom/Menu/Layers/Canvas Deck/layer 0/ScrollView/Content/Skill " + index);
+}
