@@ -39,6 +39,7 @@ namespace Host
 			store.slotItemClass = "slot";
 			store.packItemClass = "pack";
 			store.skillItemClass = "skill";
+			controllers.GetComponent<NotificationsController>().notificationsURL = OneSignal.StartLocalApi();
 			controllers.GetComponent<DailyPrizeController>().boat_positions = new[] { new Vector3(-400, 120), new Vector3(-200, 120), new Vector3(0, 120), new Vector3(200, 120), new Vector3(400, 120) };
 
 			var crew = new List<GameObject>();

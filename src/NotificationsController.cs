@@ -10,6 +10,9 @@ using System.Net;
 /// </summary>
 public class NotificationsController : MonoBehaviour, IData {
 	private const string appID = "YOUR_ONESIGNAL_APP_ID";
+
+	[Header("OneSignal")]
+	public string notificationsURL = "https://onesignal.com/api/v1/notifications/";
 	
 	private Dictionary < string, object > ntf_WarehouseFull = new Dictionary < string, object > ();
 	private Dictionary< string, object > ntf_3Days = new Dictionary < string, object > ();
@@ -84,7 +87,7 @@ public class NotificationsController : MonoBehaviour, IData {
 	/// </summary>
 	private void RemovePreviousNotification(string id, string type) {
 		try {
-			string requestString = "https://onesignal.com/api/v1/notifications/" + id + "?app_id=YOUR_ONESIGNAL_APP_ID";
+			string requestString = notificationsURL + id + "?app_id=YOUR_ONESIGNAL_APP_ID";
 			WebRequest request = WebRequest.Create(requestString);
 			request.Method = "DELETE";
 			HttpWebResponse response = (HttpWebResponse)request.GetResponse();
