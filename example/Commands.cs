@@ -44,20 +44,22 @@ namespace Host
 
 		/// <summary>
 		/// The active objects on screen, indented by depth, with their texts and buttons. Panels moved off
-		/// the screen are left out.
+		/// the screen are left out, unless their path is asked for.
 		/// </summary>
 		public static string Screen(string path = "")
 		{
 			var text = new System.Text.StringBuilder();
-			foreach (GameObject root in string.IsNullOrEmpty(path) ? Engine.Scene().Where(g => g.transform.parent == null) : new[] { GameObject.Find(path) })
-				if (root != null)
-					Describe(root.transform, 0, text);
+			if (string.IsNullOrEmpty(path))
+				foreach (GameObject root in Engine.Scene().Where(g => g.transform.parent == null))
+					Describe(root.transform, 0, true, text);
+			else if (GameObject.Find(path) != null)
+				Describe(GameObject.Find(path).transform, 0, false, text);
 			return text.ToString();
 		}
 
-		static void Describe(Transform t, int depth, System.Text.StringBuilder text)
+		static void Describe(Transform t, int depth, bool onScreen, System.Text.StringBuilder text)
 		{
-			if (!t.gameObject.activeInHierarchy || t.position.x > UnityEngine.Screen.width)
+			if (!t.gameObject.activeInHierarchy || (onScreen && t.position.x > UnityEngine.Screen.width))
 				return;
 			text.Append(new string(' ', depth * 2)).Append(t.name);
 			Text label = t.GetComponent<Text>();
@@ -68,7 +70,7 @@ namespace Host
 				text.Append(button.interactable ? " [button]" : " [button, disabled]");
 			text.AppendLine();
 			for (int i = 0; i < t.childCount; i++)
-				Describe(t.GetChild(i), depth + 1, text);
+				Describe(t.GetChild(i), depth + 1, onScreen, text);
 		}
 	}
 }

@@ -30,6 +30,18 @@ public static class Game
 			Commands.Run(command);
 	}
 
+	/// <summary>Each text is in the game's log, after the one before it.</summary>
+	public static void InOrder(params string[] texts)
+	{
+		int at = 0;
+		foreach (string text in texts)
+		{
+			int found = Isolated.Log.IndexOf(text, at, System.StringComparison.Ordinal);
+			Xunit.Assert.True(found >= 0, "Not in the log after the texts before it: " + text);
+			at = found + text.Length;
+		}
+	}
+
 	public static T Find<T>(string path) => GameObject.Find(path).GetComponent<T>();
 
 	public static SkillController Skill(int index) => Find<SkillController>("Menu/UI/Bottom/Menu/Layers/Canvas Deck/layer 0/ScrollView/Content/Skill " + index);
