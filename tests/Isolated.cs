@@ -24,13 +24,24 @@ public static class Isolated
 	{
 		if (inside)
 			return false;
+		Run(test, name);
+		return true;
+	}
 
+	/// <summary>Runs the test's method in a fresh copy of the game with fresh data folders; gives back what it returns.</summary>
+	public static object Run(object test, string method, params object[] args)
+	{
 		string folder = Path.Combine(Path.GetTempPath(), "pirate-tests", Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(folder, "prefs"));
 		Environment.SetEnvironmentVariable("PLAYFAB_DATA_PATH", Path.Combine(folder, "server"));
 		Environment.SetEnvironmentVariable("PLAYFAB_TIME_SHIFT_HOURS", null);
 		Environment.SetEnvironmentVariable("LANG", "en_US.UTF-8");
+		return Again(test, method, args);
+	}
 
+	/// <summary>Runs the test's method in a fresh copy of the game that starts from the data folders the last copy left.</summary>
+	public static object Again(object test, string method, params object[] args)
+	{
 		Assembly copy = new Copy().LoadFromAssemblyName(typeof(Isolated).Assembly.GetName());
 		Type isolated = copy.GetType(nameof(Isolated));
 		isolated.GetField(nameof(inside), BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
@@ -41,18 +52,18 @@ public static class Isolated
 		try
 		{
 			Type type = copy.GetType(test.GetType().FullName);
-			type.GetMethod(name).Invoke(Activator.CreateInstance(type), null);
+			return type.GetMethod(method).Invoke(Activator.CreateInstance(type), args);
 		}
 		catch (TargetInvocationException e)
 		{
 			console.WriteLine(output.ToString());
 			ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+			throw;
 		}
 		finally
 		{
 			Console.SetOut(console);
 		}
-		return true;
 	}
 
 	class Copy : AssemblyLoadContext
