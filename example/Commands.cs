@@ -1,6 +1,8 @@
 // The host's commands: what a player and the device do to the running game.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using EngineHost;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,14 +22,14 @@ namespace Host
 			{
 				case "": break;
 				case "click":
-					GameObject target = GameObject.Find(rest);
+					GameObject target = Find(rest);
 					if (!Engine.Click(target?.GetComponent<Button>()))
 						Console.WriteLine("> nothing to click at " + rest);
 					break;
 				case "wait": Engine.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
 				case "send":
 					string[] parts = rest.Split(' ', 3);
-					GameObject receiver = GameObject.Find(parts[0]);
+					GameObject receiver = Find(parts[0]);
 					if (receiver == null)
 						Console.WriteLine("> no object at " + parts[0]);
 					else
@@ -43,6 +45,26 @@ namespace Host
 		}
 
 		/// <summary>
+		/// The active object at a path such as "a/b/c"; "name[2]" picks the second active object of that name among its siblings.
+		/// </summary>
+		public static GameObject Find(string path)
+		{
+			IEnumerable<Transform> level = Engine.Scene().Where(g => g.transform.parent == null).Select(g => g.transform);
+			Transform found = null;
+			foreach (string part in path.Split('/'))
+			{
+				Match indexed = Regex.Match(part, @"^(.*)\[(\d+)\]$");
+				string name = indexed.Success ? indexed.Groups[1].Value : part;
+				int skip = indexed.Success ? int.Parse(indexed.Groups[2].Value) - 1 : 0;
+				found = level.Where(t => t.name == name && t.gameObject.activeInHierarchy).Skip(skip).FirstOrDefault();
+				if (found == null)
+					return null;
+				level = Enumerable.Range(0, found.childCount).Select(found.GetChild);
+			}
+			return found.gameObject;
+		}
+
+		/// <summary>
 		/// The active objects on screen, indented by depth, with their texts and buttons. Panels moved off
 		/// the screen are left out, unless their path is asked for.
 		/// </summary>
@@ -52,8 +74,8 @@ namespace Host
 			if (string.IsNullOrEmpty(path))
 				foreach (GameObject root in Engine.Scene().Where(g => g.transform.parent == null))
 					Describe(root.transform, 0, true, text);
-			else if (GameObject.Find(path) != null)
-				Describe(GameObject.Find(path).transform, 0, false, text);
+			else if (Find(path) != null)
+				Describe(Find(path).transform, 0, false, text);
 			return text.ToString();
 		}
 
