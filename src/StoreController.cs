@@ -159,9 +159,9 @@ public class StoreController : MonoBehaviour
         // Corrects amount of bought slots, this might happen when consuming previously bought slots floods the server.
         if (InventoryManager.maxSlots < (amountOfSlots+3))
         {            
-            // Adds every owned slot once more, on top of maxSlots. For example, with maxSlots 4
-            // and 2 owned slots, 4 < 5, so two slots are added and maxSlots becomes 6.
-            for (int i = 0; i < amountOfSlots; i++)
+            // Adds only the missing slots, up to 3 plus the owned ones. For example, with maxSlots 4
+            // and 2 owned slots, 4 < 5, so one slot is added and maxSlots becomes 5.
+            for (int i = InventoryManager.maxSlots; i < amountOfSlots + 3; i++)
             {
                 InventoryManager.idSlotToBuy++;
                 InventoryManager.maxSlots++;
