@@ -395,7 +395,7 @@ public class InventoryManager : MonoBehaviour, IData {
 
         // Without a connection or a loaded catalog, the purchase goes straight to the failure
         // path.
-        if (InternetChecker.IsConnected(true) && StoreController.slotItems != null) {
+        if (InternetChecker.IsConnected(true) && StoreController.isCatalogLoaded) {
             string slotID = GetSlotIDName();
             CatalogItem catalogItem = StoreController.slotItems[slotID];
 
