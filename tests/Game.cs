@@ -21,6 +21,21 @@ public static class Game
 			PlayerPrefs.SetString(Global.GlobalConstants.ART_ID + i, artifacts[i]);
 	}
 
+	/// <summary>The saved form of the treasure table's entry at that position.</summary>
+	public static string Treasure(int entry)
+	{
+		var table = new System.Xml.XmlDocument();
+		table.LoadXml(((TextAsset)Resources.Load("XML/tesoros")).text);
+		return table.GetElementsByTagName("treasure")[entry].OuterXml;
+	}
+
+	public static void SaveTreasures(params string[] treasures)
+	{
+		PlayerPrefs.SetInt(Global.GlobalConstants.NUM_TREASURES, treasures.Length);
+		for (int i = 0; i < treasures.Length; i++)
+			PlayerPrefs.SetString(Global.GlobalConstants.TRS_ID + i, treasures[i]);
+	}
+
 	/// <summary>Builds the host's scene and runs the commands; the game starts with the first wait.</summary>
 	public static void Start(params string[] settings) => Scene.Build(settings);
 
@@ -42,7 +57,10 @@ public static class Game
 		}
 	}
 
-	public static T Find<T>(string path) => GameObject.Find(path).GetComponent<T>();
+	public static T Find<T>(string path) => Commands.Find(path).GetComponent<T>();
+
+	/// <summary>The text shown at that path; null when it is not on screen.</summary>
+	public static string Text(string path) => Commands.Find(path)?.GetComponent<UnityEngine.UI.Text>().text;
 
 	public static SkillController Skill(int index) => Find<SkillController>("Menu/UI/Bottom/Menu/Layers/Canvas Deck/layer 0/ScrollView/Content/Skill " + index);
 }
