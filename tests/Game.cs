@@ -45,6 +45,15 @@ public static class Game
 			Commands.Run(command);
 	}
 
+	/// <summary>The player's gems and items, as the PlayFab stand-in holds them.</summary>
+	public static PlayFab.ClientModels.GetUserInventoryResult Server()
+	{
+		PlayFab.ClientModels.GetUserInventoryResult inventory = null;
+		PlayFab.PlayFabClientAPI.GetUserInventory(new PlayFab.ClientModels.GetUserInventoryRequest(), result => inventory = result, null);
+		Run("wait 0.02");
+		return inventory;
+	}
+
 	/// <summary>Each text is in the game's log, after the one before it.</summary>
 	public static void InOrder(params string[] texts)
 	{

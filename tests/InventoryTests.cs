@@ -88,7 +88,7 @@ public class InventoryTests
 		Assert.Equal("75", Game.Text(BuySlot + "/PriceText"));
 		Assert.Equal(new[] { 4, 2 }, new int[] { InventoryManager.maxSlots, InventoryManager.idSlotToBuy });
 		Assert.NotNull(Commands("EmptySlot(Clone)[3]"));
-		Assert.Equal(50, Gems());
+		Assert.Equal(50, Game.Server().VirtualCurrency["GM"]);
 	}
 
 	[Fact]
@@ -182,13 +182,5 @@ public class InventoryTests
 		XmlDocument xml = new XmlDocument();
 		xml.LoadXml(text);
 		return xml;
-	}
-
-	static int Gems()
-	{
-		int gems = -1;
-		PlayFabClientAPI.GetUserInventory(new GetUserInventoryRequest(), result => gems = result.VirtualCurrency["GM"], null);
-		Game.Run("wait 0.02");
-		return gems;
 	}
 }
