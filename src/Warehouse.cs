@@ -9,7 +9,7 @@ public class Warehouse : MonoBehaviour, IData
 	public delegate void WarehouseReady();
 	public static event WarehouseReady OnWarehouseReadyEvent;
 
-	public const int MAX_BOXES = 5;
+	const int MAX_BOXES = 5;
 
 	public static int currentBoxes = 0;
 

@@ -24,7 +24,6 @@ namespace Facebook.Unity
 	public class AccessToken
 	{
 		public string TokenString { get; internal set; }
-		public string UserId { get; internal set; }
 		public static AccessToken CurrentAccessToken { get; internal set; }
 	}
 
@@ -37,7 +36,7 @@ namespace Facebook.Unity
 			Engine.Later(() =>
 			{
 				string user = "fb-" + SystemInfo.deviceUniqueIdentifier;
-				AccessToken.CurrentAccessToken = new AccessToken { TokenString = user, UserId = user };
+				AccessToken.CurrentAccessToken = new AccessToken { TokenString = user };
 				IsLoggedIn = true;
 				callback?.Invoke(new LoginResult { AccessToken = AccessToken.CurrentAccessToken });
 			});

@@ -40,7 +40,7 @@ namespace VoxelBusters.NativePlugins
 	{
 		static BillingSettings billing;
 
-		public static BillingSettings Billing => billing ??= JsonSerializer.Deserialize<BillingSettings>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "VoxelBusters", "BillingSettings.json")), new JsonSerializerOptions { IncludeFields = true });
+		public static BillingSettings Billing => billing ??= JsonSerializer.Deserialize<BillingSettings>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "VoxelBusters", "BillingSettings.json")), new JsonSerializerOptions { IncludeFields = true, ReadCommentHandling = JsonCommentHandling.Skip });
 	}
 
 	public static class NPBinding
