@@ -87,7 +87,7 @@ public class InventoryTests
 
 		Assert.Equal("75", Game.Text(BuySlot + "/PriceText"));
 		Assert.Equal(new[] { 4, 2 }, new int[] { InventoryManager.maxSlots, InventoryManager.idSlotToBuy });
-		Assert.NotNull(Commands("EmptySlot(Clone)[3]"));
+		Assert.NotNull(TreasureSlot("EmptySlot(Clone)[3]"));
 		Assert.Equal(50, Game.Server().VirtualCurrency["GM"]);
 	}
 
@@ -127,18 +127,18 @@ public class InventoryTests
 
 		InventoryManager.AddTreasureToInventory(Xml(Game.Treasure(2)));
 		Game.Run("wait 0.1");
-		Assert.NotNull(Commands("EmptySlot(Clone)[1]"));
-		Assert.Null(Commands("EmptySlot(Clone)[2]"));
+		Assert.NotNull(TreasureSlot("EmptySlot(Clone)[1]"));
+		Assert.Null(TreasureSlot("EmptySlot(Clone)[2]"));
 		InventoryManager.AddTreasureToInventory(Xml(Game.Treasure(3)));
 		InventoryManager.AddTreasureToInventory(Xml(Game.Treasure(4)));
 		Game.Run("wait 0.1");
 		Assert.Equal(3, InventoryManager.allTreasures.Count);
-		Assert.Null(Commands("EmptySlot(Clone)"));
+		Assert.Null(TreasureSlot("EmptySlot(Clone)"));
 		Game.InOrder("[Inventory] No more space for treasures");
 
 		InventoryManager.SubstituteTreasure(2, Xml(Game.Treasure(5)));
 		Assert.Equal("Captain's Hook", InventoryManager.allTreasures[2].name);
-		Transform slot = Commands("Slot(Clone)[1]").transform;
+		Transform slot = TreasureSlot("Slot(Clone)[1]").transform;
 		Assert.Equal("t_raro treasure_5", slot.GetComponent<Image>().sprite.name + " " + slot.GetChild(0).GetComponent<Image>().sprite.name);
 	}
 
@@ -175,7 +175,7 @@ public class InventoryTests
 		Game.SaveTreasures(Game.Treasure(0));
 	}
 
-	static GameObject Commands(string slot) => Host.Commands.Find(Treasures + slot);
+	static GameObject TreasureSlot(string slot) => Host.Commands.Find(Treasures + slot);
 
 	static XmlDocument Xml(string text)
 	{
