@@ -34,7 +34,7 @@ public class DailyRewardTests
 		Assert.Equal("day 1, collected , gold x1, dps x1", Isolated.Run(this, nameof(OfferAfter), 5, 30.0));
 	}
 
-	public string OfferAfter(int lastReward, double hoursAgo)
+	private string OfferAfter(int lastReward, double hoursAgo)
 	{
 		ObscuredPrefs.SetInt(GlobalConstants.LAST_REWARD, lastReward);
 		ObscuredPrefs.SetString(GlobalConstants.LAST_REWARD_TIME, DateTime.SpecifyKind(DateTime.UtcNow.AddHours(-hoursAgo), DateTimeKind.Unspecified).ToString("O"));

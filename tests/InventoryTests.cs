@@ -105,7 +105,7 @@ public class InventoryTests
 		Assert.Equal("enabled, shaken, slots 3", Isolated.Run(this, nameof(BuyAfter), "BackEndManager.storeActive=False", "", "ConfirmButton"));
 	}
 
-	public string BuyAfter(string setting, string before, string answer)
+	private string BuyAfter(string setting, string before, string answer)
 	{
 		SaveOneOfEach();
 		Game.Start(setting == "" ? new string[0] : new[] { setting });
@@ -150,7 +150,7 @@ public class InventoryTests
 		Assert.Equal(5, Isolated.Again(this, nameof(SlotsAfterStartUp), 3));
 	}
 
-	public void BuyTwoSlotsOnTheServer()
+	private void BuyTwoSlotsOnTheServer()
 	{
 		Game.Start();
 		Game.Run("wait 3");
@@ -160,7 +160,7 @@ public class InventoryTests
 		Game.Run("wait 0.1");
 	}
 
-	public int SlotsAfterStartUp(int maxSlots)
+	private int SlotsAfterStartUp(int maxSlots)
 	{
 		PlayerPrefs.SetInt(GlobalConstants.MAX_TREASURES, maxSlots);
 		Game.Start();

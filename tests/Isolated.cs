@@ -52,7 +52,7 @@ public static class Isolated
 		try
 		{
 			Type type = copy.GetType(test.GetType().FullName);
-			return type.GetMethod(method).Invoke(Activator.CreateInstance(type), args);
+			return type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(Activator.CreateInstance(type), args);
 		}
 		catch (TargetInvocationException e)
 		{

@@ -44,7 +44,7 @@ public class NotificationTests
 			Isolated.Again(this, nameof(NextStart), "NotificationsController.notificationsURL=http://127.0.0.1:1/", false));
 	}
 
-	public void PostReminders()
+	private void PostReminders()
 	{
 		PlayerPrefs.SetInt(GlobalConstants.TUTORIAL_STATUS_ + 0, 1);
 		PlayerPrefs.SetInt(GlobalConstants.WAREHOUSE_BOXES, 2);
@@ -53,14 +53,14 @@ public class NotificationTests
 		Assert.True(PlayerPrefs.HasKey("firstTime"));
 	}
 
-	public void PostRemindersAndPause()
+	private void PostRemindersAndPause()
 	{
 		PostReminders();
 		Game.Run("pause");
 	}
 
 	/// <summary>Starts again; when the service forgot the reminders, as once they are sent, it answers 404.</summary>
-	public string NextStart(string setting, bool forgotten)
+	private string NextStart(string setting, bool forgotten)
 	{
 		if (forgotten)
 			File.Delete(Path.Combine(Application.persistentDataPath, "OneSignal.json"));

@@ -18,7 +18,7 @@ public class SaveTests
 		Assert.Equal("money 500, fame 100, artifacts 2, treasures 2, slots 4", Isolated.Again(this, nameof(Download)));
 	}
 
-	public void PlayAndUpload()
+	private void PlayAndUpload()
 	{
 		Game.SaveArtifacts(Game.Artifact(3, "TAP_DAMAGE", 4), Game.Artifact(0, "SKILL_COOLDOWN", 9, "2", 81, "3"));
 		Game.SaveTreasures(Game.Treasure(0), Game.Treasure(4));
@@ -34,7 +34,7 @@ public class SaveTests
 		Assert.NotNull(Host.Commands.Find(Popup + "ReUploadButton"));
 	}
 
-	public string Download()
+	private string Download()
 	{
 		Game.Start();
 		Game.Run("wait 3", "click OptionsMenu/DownloadButton", "click " + Popup + "FacebookButton", "wait 1");
@@ -99,7 +99,7 @@ public class SaveTests
 		Assert.Equal("False False", Isolated.Run(this, nameof(Wipe)));
 	}
 
-	public void ExitOfflineThenReset()
+	private void ExitOfflineThenReset()
 	{
 		PlayerPrefs.SetString(GlobalConstants.MONEY, "300");
 		Game.Start();
@@ -115,7 +115,7 @@ public class SaveTests
 		Assert.Equal("0", PlayerPrefs.GetString(GlobalConstants.MONEY));
 	}
 
-	public string Wipe()
+	private string Wipe()
 	{
 		PlayerPrefs.SetString(GlobalConstants.MONEY, "300");
 		ObscuredPrefs.SetInt(GlobalConstants.LAST_REWARD, 3);

@@ -17,7 +17,7 @@ public class StoreTests
 		Isolated.Again(this, nameof(StartUpAfterPurchases));
 	}
 
-	public void BuyOnTheServer()
+	private void BuyOnTheServer()
 	{
 		Game.Start();
 		Game.Run("wait 3");
@@ -27,7 +27,7 @@ public class StoreTests
 		Game.Run("wait 0.1");
 	}
 
-	public void StartUpAfterPurchases()
+	private void StartUpAfterPurchases()
 	{
 		var succeeded = new List<string>();
 		int catalogs = 0;
@@ -102,7 +102,7 @@ public class StoreTests
 		Isolated.Run(this, nameof(PurchasesWithTooFewGemsOrOffline));
 	}
 
-	public void PurchasesWithTooFewGemsOrOffline()
+	private void PurchasesWithTooFewGemsOrOffline()
 	{
 		int failed = 0;
 		Game.Start();
@@ -121,7 +121,7 @@ public class StoreTests
 		Assert.Equal(100, Game.Server().VirtualCurrency["GM"]);
 	}
 
-	public string BillingUnreachable()
+	private string BillingUnreachable()
 	{
 		Game.Start();
 		Game.Run("wait 0.06", "offline", "wait 1");
@@ -137,7 +137,7 @@ public class StoreTests
 		Assert.Equal("hidden, shown, balance asked 2 times", Isolated.Run(this, nameof(StoreButton), "tutorial"));
 	}
 
-	public string StoreButton(string step)
+	private string StoreButton(string step)
 	{
 		if (step == "plain")
 			PlayerPrefs.SetInt(GlobalConstants.TUTORIAL_STATUS_ + 18, 1);
