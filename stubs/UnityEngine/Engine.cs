@@ -17,6 +17,7 @@ namespace EngineHost
 		internal static readonly List<GameObject> roots = new List<GameObject>();
 		internal static readonly List<Object> doomed = new List<Object>();
 		static readonly List<Action> answers = new List<Action>();
+		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 		static readonly List<(MonoBehaviour target, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
 
 		/// <summary>Raised once a frame with its game time, after Update.</summary>
@@ -145,8 +146,10 @@ namespace EngineHost
 		/// <summary>Calls a method of that name, public or private, with those arguments, when the object has one.</summary>
 		internal static void Call(object target, string method, params object[] args)
 		{
-			MethodInfo info = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-				.FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length);
+			var key = (target.GetType(), method, args.Length);
+			if (!methods.TryGetValue(key, out MethodInfo info))
+				methods[key] = info = key.Item1.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+					.FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length);
 			if (info != null)
 				Guard(() => info.Invoke(target, args));
 		}
