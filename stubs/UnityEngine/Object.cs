@@ -47,7 +47,7 @@ namespace UnityEngine
 		static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
 		{
 			foreach (FieldInfo field in from.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-				if (!field.IsInitOnly && field.DeclaringType != typeof(Component))
+				if (!field.IsInitOnly)
 					field.SetValue(to, Remap(field.GetValue(from), map));
 		}
 
