@@ -1,11 +1,11 @@
 /// <summary>
-/// Artifact effects on enemies, set by ArtifactItem.LoadEffect. GoldValueArtifactEffect multiplies an
-/// enemy's coin value, so it starts at 1.
+/// Artifact effects on enemies, set by ArtifactItem.LoadEffect. GoldValueArtifactEffect is the share added
+/// to an enemy's coin value.
 /// </summary>
 public static class Enemy
 {
 	public static float MimicGoldQuantityArtifactEffect;
 	public static int BossTimeArtifactEffect;
-	public static float GoldValueArtifactEffect = 1;
+	public static float GoldValueArtifactEffect;
 	public static float BoxProbalityArtifactEffect;
 }

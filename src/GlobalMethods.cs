@@ -17,11 +17,12 @@ namespace Global
 		const double ENEMY_COINS_GROWTH = 1.15;
 
 		/// <summary>
-		/// Coins an enemy gives at the highest level reached: 10 at level 1, 15% more each level.
+		/// Coins an enemy gives at the highest level reached: 10 at level 1, 15% more each level, plus the
+		/// gold value artifact's share.
 		/// </summary>
 		public static double GetHighestEnemyCoinValue()
 		{
-			return BASE_ENEMY_COINS * Math.Pow(ENEMY_COINS_GROWTH, LevelController.highestLevel - 1) * Enemy.GoldValueArtifactEffect;
+			return BASE_ENEMY_COINS * Math.Pow(ENEMY_COINS_GROWTH, LevelController.highestLevel - 1) * (1 + Enemy.GoldValueArtifactEffect);
 		}
 
 		/// <summary>Seconds since 1970, UTC.</summary>

@@ -9,13 +9,14 @@ public class ArtifactTests
 	public void SavedArtifactsPutTheirEffectsIntoTheGame()
 	{
 		if (Isolated.Enter(this)) return;
-		Game.SaveArtifacts(Game.Artifact(3, "TAP_DAMAGE", 4), Game.Artifact(0, "SKILL_COOLDOWN", 2, info: "3"));
+		Game.SaveArtifacts(Game.Artifact(3, "TAP_DAMAGE", 4), Game.Artifact(0, "SKILL_COOLDOWN", 2, info: "3"), Game.Artifact(12, "ENEMY_GOLD_VALUE", 2));
 		Game.Start();
-		Game.Run("wait 1");
+		Game.Run("wait 3", "click DailyRewards(Clone)/Collect_Button");
 
 		Assert.Equal(2f, DamageSystem.TapDamageArtifactEffect);
 		for (int i = 0; i < 5; i++)
 			Assert.Equal(i == 3 ? 10f : 0f, Game.Skill(i).TargetCooldownDecreasePercentageLocal);
+		Game.InOrder("[GameController] Money +600 = 600");
 	}
 
 	[Fact]
