@@ -13,9 +13,18 @@ public class Warehouse : MonoBehaviour, IData
 
 	public static int currentBoxes = 0;
 
+	bool isLoaded;
+
 	private void Awake()
 	{
 		DataManager.DataObjects.Add(this);
+	}
+
+	/// <summary>Once loaded, tells whoever waits for the warehouse that it is ready.</summary>
+	private void Update()
+	{
+		if (isLoaded && OnWarehouseReadyEvent != null)
+			OnWarehouseReadyEvent();
 	}
 
 	public static void AddBox()
@@ -31,9 +40,7 @@ public class Warehouse : MonoBehaviour, IData
 	{
 		currentBoxes = PlayerPrefs.GetInt(GlobalConstants.WAREHOUSE_BOXES);
 		Debug.Log("[Warehouse] Ready with " + currentBoxes + " boxes");
-
-		if (OnWarehouseReadyEvent != null)
-			OnWarehouseReadyEvent();
+		isLoaded = true;
 	}
 
 	public void SaveData()

@@ -28,7 +28,7 @@ public class NotificationTests
 			new[] { PlayerPrefs.GetString("warehouse"), PlayerPrefs.GetString("3days"), PlayerPrefs.GetString("goldboost") });
 
 		OneSignal.OpenNotification("Your warehouse is full", new Dictionary<string, object> { ["template_id"] = Warehouse3Hours });
-		DataManager.LoadData();
+		Game.Run("wait 0.1");
 		Assert.Equal(5, Warehouse.currentBoxes);
 	}
 
