@@ -36,12 +36,11 @@ public class NotificationTests
 	public void AtTheNextStartEarlierRemindersAreCancelledOrKeptForLater()
 	{
 		Isolated.Run(this, nameof(PostRemindersAndPause));
-		Assert.Equal("cancelled 2, posted 2, boxes 2, warehouse new, 3days new", Isolated.Again(this, nameof(NextStart), "", false));
+		Assert.Equal("cancelled 2, posted 2, boxes 2, warehouse new, 3days new", Isolated.Again(this, nameof(NextStart), false, false));
 		Isolated.Run(this, nameof(PostRemindersAndPause));
-		Assert.Equal("cancelled 0, posted 1, boxes 5, warehouse none, 3days new", Isolated.Again(this, nameof(NextStart), "", true));
+		Assert.Equal("cancelled 0, posted 1, boxes 5, warehouse none, 3days new", Isolated.Again(this, nameof(NextStart), false, true));
 		Isolated.Run(this, nameof(PostRemindersAndPause));
-		Assert.Equal("cancelled 0, posted 0, boxes 2, warehouse same, 3days same",
-			Isolated.Again(this, nameof(NextStart), "NotificationsController.notificationsURL=http://127.0.0.1:1/", false));
+		Assert.Equal("cancelled 0, posted 0, boxes 2, warehouse same, 3days same", Isolated.Again(this, nameof(NextStart), true, false));
 	}
 
 	private void PostReminders()
@@ -59,13 +58,14 @@ public class NotificationTests
 		Game.Run("pause");
 	}
 
-	/// <summary>Starts again; when the service forgot the reminders, as once they are sent, it answers 404.</summary>
-	private string NextStart(string setting, bool forgotten)
+	/// <summary>Starts again, online or not; when the service forgot the reminders, as once they are sent, it answers 404.</summary>
+	private string NextStart(bool offline, bool forgotten)
 	{
 		if (forgotten)
 			File.Delete(Path.Combine(Application.persistentDataPath, "OneSignal.json"));
 		string warehouse = PlayerPrefs.GetString("warehouse"), days = PlayerPrefs.GetString("3days");
-		Game.Start(setting == "" ? new string[0] : new[] { setting });
+		Game.Run(offline ? "offline" : "online");
+		Game.Start();
 		Game.Run("wait 3", "pause");
 
 		return "cancelled " + Regex.Matches(Isolated.Log, @"\[OneSignal\] Cancel .*: 200").Count + ", posted " + Regex.Matches(Isolated.Log, @"\[OneSignal\] Posted").Count

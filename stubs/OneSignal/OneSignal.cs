@@ -1,4 +1,4 @@
-// Stand-in for the OneSignal push service: device ids, scheduled notifications kept in OneSignal.json, and a loopback API that cancels pending ones.
+// Stand-in for the OneSignal push service: device ids, scheduled notifications kept in OneSignal.json, and a loopback API that cancels pending ones, unreachable while the device is offline.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -83,28 +83,31 @@ public static class OneSignal
 		{
 			if (api != null)
 				return api;
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
-			var listener = new HttpListener();
-			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
 			new Thread(() => Serve(listener)) { IsBackground = true }.Start();
-			return api = "http://127.0.0.1:" + port + "/api/v1/notifications/";
+			return api = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/api/v1/notifications/";
 		}
 	}
 
-	static void Serve(HttpListener listener)
+	/// <summary>Answers each HTTP request on its own connection; while the device is offline it resets the connection, as an unreachable server does.</summary>
+	static void Serve(TcpListener listener)
 	{
 		while (true)
-		{
-			HttpListenerContext context = listener.GetContext();
-			try
+			using (TcpClient client = listener.AcceptTcpClient())
 			{
-				string path = context.Request.Url.AbsolutePath, id = path.Substring(path.LastIndexOf('/') + 1);
+				if (Application.internetReachability == NetworkReachability.NotReachable)
+				{
+					client.Client.LingerState = new LingerOption(true, 0);
+					continue;
+				}
+				NetworkStream stream = client.GetStream();
+				var reader = new StreamReader(stream, Encoding.ASCII);
+				string[] request = reader.ReadLine().Split(' ');
+				while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+				string path = request[1].Split('?')[0], id = path.Substring(path.LastIndexOf('/') + 1);
 				int status = 404;
-				if (context.Request.HttpMethod == "DELETE" && path == "/api/v1/notifications/" + id)
+				if (request[0] == "DELETE" && path == "/api/v1/notifications/" + id)
 					lock (gate)
 					{
 						List<Pending> pending = Read();
@@ -116,15 +119,10 @@ public static class OneSignal
 					}
 				Console.WriteLine("[OneSignal] Cancel " + id + ": " + status);
 				byte[] body = Encoding.UTF8.GetBytes(status == 200 ? "{\"success\":true}" : "{\"errors\":[\"Notification not found\"]}");
-				context.Response.StatusCode = status;
-				context.Response.ContentType = "application/json";
-				context.Response.OutputStream.Write(body, 0, body.Length);
+				stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 " + (status == 200 ? "200 OK" : "404 Not Found") + "\r\nContent-Type: application/json\r\nContent-Length: "
+					+ body.Length + "\r\nConnection: close\r\n\r\n"));
+				stream.Write(body);
 			}
-			finally
-			{
-				context.Response.Close();
-			}
-		}
 	}
 
 	static readonly JsonSerializerOptions fields = new JsonSerializerOptions { IncludeFields = true };
