@@ -130,11 +130,11 @@ public class StoreTests
 	}
 
 	[Fact]
-	public void TheStoreButtonShowsOnceAfterTheGemsTutorial()
+	public void TheStoreButtonShowsOnceWithTheCatalogAfterTheGemsTutorialOrWhenItEnds()
 	{
-		Assert.Equal("hidden, shown, balance asked 2 times", Isolated.Run(this, nameof(StoreButton), "plain"));
-		Assert.Equal("hidden, shown, balance asked 2 times", Isolated.Run(this, nameof(StoreButton), "obscured"));
-		Assert.Equal("hidden, shown, balance asked 2 times", Isolated.Run(this, nameof(StoreButton), "tutorial"));
+		Assert.Equal("shown, balance asked 2 times", Isolated.Run(this, nameof(StoreButton), "plain"));
+		Assert.Equal("shown, balance asked 2 times", Isolated.Run(this, nameof(StoreButton), "obscured"));
+		Assert.Equal("hidden, then shown, balance asked 2 times", Isolated.Run(this, nameof(StoreButton), "tutorial"));
 	}
 
 	private string StoreButton(string step)
@@ -144,13 +144,17 @@ public class StoreTests
 		if (step == "obscured")
 			ObscuredPrefs.SetInt(GlobalConstants.TUTORIAL_STATUS_ + 18, 1);
 		Game.Start();
-		Game.Run("wait 0.02");
-		string shown = Host.Commands.Find("Menu/UI/Top/StoreButton") == null ? "hidden" : "shown";
 		Game.Run("wait 3");
-		TutorialManager.CompleteStep(18);
-		TutorialManager.CompleteStep(18);
-		Game.Run("wait 0.1");
-		return shown + (Host.Commands.Find("Menu/UI/Top/StoreButton") == null ? ", hidden" : ", shown")
-			+ ", balance asked " + System.Text.RegularExpressions.Regex.Matches(Isolated.Log, @"Virtual currency updated").Count + " times";
+		string shown = StoreButtonShown();
+		if (step == "tutorial")
+		{
+			TutorialManager.CompleteStep(18);
+			TutorialManager.CompleteStep(18);
+			Game.Run("wait 0.1");
+			shown += ", then " + StoreButtonShown();
+		}
+		return shown + ", balance asked " + System.Text.RegularExpressions.Regex.Matches(Isolated.Log, @"Virtual currency updated").Count + " times";
 	}
+
+	static string StoreButtonShown() => Host.Commands.Find("Menu/UI/Top/StoreButton") == null ? "hidden" : "shown";
 }
