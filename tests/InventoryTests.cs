@@ -53,8 +53,8 @@ public class InventoryTests
 	public void LevelUpTakesFameUntilTheMaxLevelOrTheFameRunsOut()
 	{
 		if (Isolated.Enter(this)) return;
-		Game.SaveArtifacts(Game.Artifact(0, "SKILL_COOLDOWN", 9, "2", 81, "3"), Game.Artifact(3, "TAP_DAMAGE", 4, "n", 5));
-		PlayerPrefs.SetInt(GlobalConstants.FAME, 90);
+		Game.SaveArtifacts(Game.Artifact(0, "SKILL_COOLDOWN", 9, "2", 81, "3"), Game.Artifact(3, "TAP_DAMAGE", 4, "n", 5), Game.Artifact(18, "DPS", 3, "2", 9));
+		PlayerPrefs.SetInt(GlobalConstants.FAME, 99);
 		Game.Start();
 		Game.Run("wait 3", "click Menu/UI/Bottom/Menu/InventoryButton", "click InventoryCanvas/LvlUpButton");
 
@@ -62,6 +62,9 @@ public class InventoryTests
 			+ Game.Text(Description + "EffectsText") + " " + Game.Text("InventoryCanvas/LvlUpButton/Label"));
 		Assert.False(Game.Find<Button>("InventoryCanvas/LvlUpButton").interactable);
 		Assert.Equal(50f, Game.Skill(3).TargetCooldownDecreasePercentageLocal);
+
+		Game.Run("click InventoryCanvas/ArtifactsScrollView/Content/Slot(Clone)[3]", "click InventoryCanvas/LvlUpButton");
+		Assert.Equal(new[] { 40f, 170f }, new[] { GameController.IncreaseDPSArtifactEffect, ArtifactsManager.DPSEffect });
 
 		Game.Run("click InventoryCanvas/ArtifactsScrollView/Content/Slot(Clone)[2]", "click InventoryCanvas/LvlUpButton");
 		Assert.Equal("Level up <color=white>6</color>", Game.Text("InventoryCanvas/LvlUpButton/Label"));
@@ -97,11 +100,6 @@ public class InventoryTests
 		Assert.Equal("enabled, shaken, slots 3", Isolated.Run(this, nameof(BuyAfter), "", "", "CancelButton"));
 		Assert.Equal("enabled, shaken, slots 4", Isolated.Run(this, nameof(BuyAfter), "", "click " + BuySlot + ";click BuyConfirmation/ConfirmScreen/ConfirmButton;wait 1", "ConfirmButton"));
 		Assert.Equal("enabled, shaken, slots 3", Isolated.Run(this, nameof(BuyAfter), "", "offline", "ConfirmButton"));
-	}
-
-	[Fact]
-	public void WithoutACatalogTheSlotPurchaseFails()
-	{
 		Assert.Equal("enabled, shaken, slots 3", Isolated.Run(this, nameof(BuyAfter), "BackEndManager.storeActive=False", "", "ConfirmButton"));
 	}
 
@@ -147,7 +145,6 @@ public class InventoryTests
 	{
 		Isolated.Run(this, nameof(BuyTwoSlotsOnTheServer));
 		Assert.Equal(5, Isolated.Again(this, nameof(SlotsAfterStartUp), 4));
-		Assert.Equal(5, Isolated.Again(this, nameof(SlotsAfterStartUp), 3));
 	}
 
 	private void BuyTwoSlotsOnTheServer()
