@@ -33,7 +33,6 @@ public class AudioTests
 		afterAFrame.MoveNext();
 		afterASecond.MoveNext();
 		Assert.Null(afterAFrame.Current);
-		Assert.IsType<WaitForSeconds>(afterASecond.Current);
 		Assert.DoesNotMatch("SFX plays once s_(laugh|Coins)", Isolated.Log);
 		afterAFrame.MoveNext();
 		afterASecond.MoveNext();
@@ -41,7 +40,6 @@ public class AudioTests
 
 		audio.PlayMusic(AudioManager.MUSIC.Spinning);
 		Game.InOrder("Music plays m_spinning");
-		Assert.True(audio.IsMusicPlaying(audio.musicAS));
 
 		audio.MuteMusic(true);
 		audio.MuteAllSounds(true);

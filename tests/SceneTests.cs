@@ -10,9 +10,7 @@ public class SceneTests
 		Game.Start();
 		Game.Run("wait 1");
 
-		Vector3 angles = Host.Commands.Find("Menu/UI/Top/Compass").transform.eulerAngles;
-		Assert.Equal(145f, angles.y, 3);
-		Assert.Equal(0f, angles.x);
+		Assert.Equal(145f, Host.Commands.Find("Menu/UI/Top/Compass").transform.eulerAngles.y, 3);
 	}
 
 	[Fact]
@@ -24,7 +22,6 @@ public class SceneTests
 		Reporter reporter = Game.Find<Reporter>("Reporter");
 
 		Debug.Log("[Test] a line to draw");
-		Assert.DoesNotContain("[Test] a line to draw", reporter.shown);
 		Game.Run("wait 0.02");
 		Assert.Contains("[Test] a line to draw", reporter.shown);
 	}

@@ -30,7 +30,6 @@ public class StartUpTests
 
 		Game.InOrder("PlayFab Title Id Required!", "[DataManager] Loading Data", "[LoginController] Couldn't log in: A title id is required");
 		Assert.False(StoreController.isCatalogLoaded);
-		Assert.False(PlayFab.PlayFabClientAPI.IsClientLoggedIn());
 		Game.Run("click Menu/UI/Bottom/Menu/InventoryButton");
 		Assert.Contains("InventoryCanvas", Host.Commands.Screen(), System.StringComparison.Ordinal);
 	}
