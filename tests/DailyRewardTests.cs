@@ -26,6 +26,25 @@ public class DailyRewardTests
 	}
 
 	[Fact]
+	public void EachFollowingDayTheButtonClaimsThatDaysPrize()
+	{
+		Isolated.Run(this, nameof(ClaimOnDay), 1);
+		Assert.Equal("gold x1.2, dps x1, gems 100, treasures 0", Isolated.Again(this, nameof(ClaimOnDay), 2));
+		Assert.Equal("gold x1.2, dps x1, gems 150, treasures 0", Isolated.Again(this, nameof(ClaimOnDay), 3));
+		Assert.Equal("gold x1.2, dps x1.25, gems 150, treasures 0", Isolated.Again(this, nameof(ClaimOnDay), 4));
+		Assert.Equal("gold x1.2, dps x1.25, gems 150, treasures 1", Isolated.Again(this, nameof(ClaimOnDay), 5));
+	}
+
+	private string ClaimOnDay(int day)
+	{
+		Environment.SetEnvironmentVariable("PLAYFAB_TIME_SHIFT_HOURS", (24 * (day - 1)).ToString());
+		Game.Start();
+		Game.Run("wait 3", "click " + Screen + "/Collect_Button", "wait 5", "pause");
+		return "gold x" + PlayerPrefs.GetString(GlobalConstants.GOLD_DAILY_BONUS) + ", dps x" + PlayerPrefs.GetString(GlobalConstants.DPS_DAILY_BONUS)
+			+ ", gems " + Game.Server().VirtualCurrency["GM"] + ", treasures " + InventoryManager.allTreasures.Count;
+	}
+
+	[Fact]
 	public void DaysFollowInOrderAndTheCycleStartsAgainAfterDayFiveOrAMissedDay()
 	{
 		Assert.Equal("no screen", Isolated.Run(this, nameof(OfferAfter), 1, 5.0));

@@ -33,8 +33,9 @@ public class NotificationTests
 	}
 
 	[Fact]
-	public void AtTheNextStartEarlierRemindersAreCancelledOrKeptForLater()
+	public void RemindersStartAfterTheFirstTutorialStepAndTheNextStartCancelsOrKeepsThem()
 	{
+		Assert.Equal("cancelled 0, posted 0, boxes 0, warehouse none, 3days none", Isolated.Run(this, nameof(NextStart), false, false));
 		Isolated.Run(this, nameof(PostRemindersAndPause));
 		Assert.Equal("cancelled 2, posted 2, boxes 2, warehouse new, 3days new", Isolated.Again(this, nameof(NextStart), false, false));
 		Isolated.Run(this, nameof(PostRemindersAndPause));
@@ -58,7 +59,7 @@ public class NotificationTests
 		Game.Run("pause");
 	}
 
-	/// <summary>Starts again, online or not; when the service forgot the reminders, as once they are sent, it answers 404.</summary>
+	/// <summary>Starts, online or not; when the service forgot the reminders, as once they are sent, it answers 404.</summary>
 	private string NextStart(bool offline, bool forgotten)
 	{
 		if (forgotten)

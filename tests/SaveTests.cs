@@ -53,6 +53,7 @@ public class SaveTests
 		Game.Start();
 		Game.Run("offline", "wait 3", "click OptionsMenu/DownloadButton", "click " + Popup + "FacebookButton", "wait 1");
 		Game.InOrder("[LoginController] Couldn't link the Facebook account: Cannot reach the server");
+		Assert.True(Game.Find<UnityEngine.UI.Button>(Popup + "FacebookButton").interactable);
 
 		Game.Run("click OptionsMenu/DownloadButton");
 		Assert.Equal("Something went wrong. Try again.", Game.Text(Popup + "InfoText"));
