@@ -8,9 +8,9 @@ namespace PlayFab.ClientModels
 
 	public class LoginWithGoogleAccountRequest { public string TitleId; public string ServerAuthCode; public bool? CreateAccount; }
 
-	public class LoginResult { public string PlayFabId; public string SessionTicket; public bool NewlyCreated; }
+	public class LoginResult { public string PlayFabId; public string SessionTicket; }
 
-	public class LinkFacebookAccountRequest { public string AccessToken; public bool? ForceLink; }
+	public class LinkFacebookAccountRequest { public string AccessToken; }
 
 	public class LinkFacebookAccountResult { }
 
@@ -24,7 +24,7 @@ namespace PlayFab.ClientModels
 
 	public class AddUserVirtualCurrencyRequest { public string VirtualCurrency; public int Amount; }
 
-	public class ModifyUserVirtualCurrencyResult { public string PlayFabId; public string VirtualCurrency; public int BalanceChange; public int Balance; }
+	public class ModifyUserVirtualCurrencyResult { public int BalanceChange; }
 
 	public class GetTitleDataRequest { public List<string> Keys; }
 
@@ -32,15 +32,15 @@ namespace PlayFab.ClientModels
 
 	public class UpdateUserDataRequest { public Dictionary<string, string> Data; }
 
-	public class UpdateUserDataResult { public uint DataVersion; }
+	public class UpdateUserDataResult { }
 
 	public class GetUserDataRequest { public string PlayFabId; public List<string> Keys; }
 
 	public class GetUserDataResult { public Dictionary<string, UserDataRecord> Data; }
 
-	public class UserDataRecord { public string Value; public DateTime LastUpdated; }
+	public class UserDataRecord { public string Value; }
 
-	public class GetCatalogItemsRequest { public string CatalogVersion; }
+	public class GetCatalogItemsRequest { }
 
 	public class GetCatalogItemsResult { public List<CatalogItem> Catalog; }
 
@@ -50,7 +50,7 @@ namespace PlayFab.ClientModels
 
 	public class ConsumeItemRequest { public string ItemInstanceId; public int ConsumeCount; }
 
-	public class ConsumeItemResult { public string ItemInstanceId; public int RemainingUses; }
+	public class ConsumeItemResult { public string ItemInstanceId; }
 
 	public class ValidateGooglePlayPurchaseRequest { public string ReceiptJson; public string Signature; public string CurrencyCode; public uint? PurchasePrice; }
 
@@ -63,7 +63,6 @@ namespace PlayFab.ClientModels
 		public string ItemId;
 		public string ItemInstanceId;
 		public string ItemClass;
-		public string CatalogVersion;
 		public DateTime? PurchaseDate;
 		/// <summary>Uses left on a consumable; null for a durable item.</summary>
 		public int? RemainingUses;
@@ -74,7 +73,6 @@ namespace PlayFab.ClientModels
 		public string ItemId;
 		public string ItemClass;
 		public string CatalogVersion;
-		public string DisplayName;
 		public Dictionary<string, uint> VirtualCurrencyPrices;
 		public CatalogItemBundleInfo Bundle;
 		public CatalogItemConsumableInfo Consumable;

@@ -26,8 +26,6 @@ namespace PlayFab
 
 	public class PlayFabError
 	{
-		public int HttpCode;
-		public string HttpStatus;
 		public PlayFabErrorCode Error;
 		public string ErrorMessage;
 		public Dictionary<string, List<string>> ErrorDetails;
@@ -35,7 +33,7 @@ namespace PlayFab
 		public override string ToString()
 		{
 			string details = ErrorDetails == null ? string.Empty : " " + string.Join("; ", ErrorDetails.Select(d => d.Key + ": " + string.Join(" ", d.Value)));
-			return $"PlayFabError {Error} ({HttpCode} {HttpStatus}): {ErrorMessage}{details}";
+			return $"PlayFabError {Error}: {ErrorMessage}{details}";
 		}
 	}
 
@@ -59,7 +57,6 @@ namespace PlayFab
 			public Dictionary<string, int> VirtualCurrency = new Dictionary<string, int>();
 			public List<ItemInstance> Inventory = new List<ItemInstance>();
 			public Dictionary<string, UserDataRecord> Data = new Dictionary<string, UserDataRecord>();
-			public uint DataVersion;
 			public List<string> UsedOrderIds = new List<string>();
 		}
 
@@ -90,11 +87,7 @@ namespace PlayFab
 					throw Invalid("AccessToken");
 				Player holder = Linked("Facebook", request.AccessToken);
 				if (holder != null && holder != me)
-				{
-					if (request.ForceLink != true)
-						throw Refuse(LinkedAccountAlreadyClaimed, "Another player holds this Facebook account");
-					holder.Links.Remove("Facebook");
-				}
+					throw Refuse(LinkedAccountAlreadyClaimed, "Another player holds this Facebook account");
 				me.Links["Facebook"] = request.AccessToken;
 				return new LinkFacebookAccountResult();
 			}, resultCallback, errorCallback);
@@ -112,12 +105,12 @@ namespace PlayFab
 					throw Invalid("VirtualCurrency");
 				if (request.Amount < 0)
 					throw Invalid("Amount");
-				int balance = me.VirtualCurrency[request.VirtualCurrency] = Balance(request.VirtualCurrency) + request.Amount;
-				return new ModifyUserVirtualCurrencyResult { PlayFabId = me.Id, VirtualCurrency = request.VirtualCurrency, BalanceChange = request.Amount, Balance = balance };
+				me.VirtualCurrency[request.VirtualCurrency] = Balance(request.VirtualCurrency) + request.Amount;
+				return new ModifyUserVirtualCurrencyResult { BalanceChange = request.Amount };
 			}, resultCallback, errorCallback);
 
 		public static void GetTitleData(GetTitleDataRequest request, Action<GetTitleDataResult> resultCallback, Action<PlayFabError> errorCallback)
-			=> Ask(request, () => new GetTitleDataResult { Data = Pick(title.TitleData, request.Keys) }, resultCallback, errorCallback);
+			=> Ask(request, () => new GetTitleDataResult { Data = title.TitleData }, resultCallback, errorCallback);
 
 		public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback, Action<PlayFabError> errorCallback)
 			=> Ask(request, () =>
@@ -129,9 +122,9 @@ namespace PlayFab
 					if (pair.Value == null)
 						me.Data.Remove(pair.Key);
 					else
-						me.Data[pair.Key] = new UserDataRecord { Value = pair.Value, LastUpdated = Now };
+						me.Data[pair.Key] = new UserDataRecord { Value = pair.Value };
 				}
-				return new UpdateUserDataResult { DataVersion = ++me.DataVersion };
+				return new UpdateUserDataResult();
 			}, resultCallback, errorCallback);
 
 		public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback)
@@ -140,16 +133,16 @@ namespace PlayFab
 				Player player = request.PlayFabId == null ? me : players.Find(p => p.Id == request.PlayFabId);
 				if (player == null)
 					throw Refuse(AccountNotFound, "User not found");
-				return new GetUserDataResult { Data = Pick(player.Data, request.Keys) };
+				return new GetUserDataResult { Data = player.Data };
 			}, resultCallback, errorCallback);
 
 		public static void GetCatalogItems(GetCatalogItemsRequest request, Action<GetCatalogItemsResult> resultCallback, Action<PlayFabError> errorCallback)
-			=> Ask(request, () => new GetCatalogItemsResult { Catalog = Catalog(request.CatalogVersion) }, resultCallback, errorCallback);
+			=> Ask(request, () => new GetCatalogItemsResult { Catalog = title.Catalog }, resultCallback, errorCallback);
 
 		public static void PurchaseItem(PurchaseItemRequest request, Action<PurchaseItemResult> resultCallback, Action<PlayFabError> errorCallback)
 			=> Ask(request, () =>
 			{
-				CatalogItem item = Catalog(request.CatalogVersion).Find(i => i.ItemId == request.ItemId);
+				CatalogItem item = title.Catalog.Find(i => i.ItemId == request.ItemId);
 				if (item == null)
 					throw Refuse(ItemNotFound, $"No item {request.ItemId}");
 				uint price = 0;
@@ -174,7 +167,7 @@ namespace PlayFab
 				instance.RemainingUses -= request.ConsumeCount;
 				if (instance.RemainingUses == 0)
 					me.Inventory.Remove(instance);
-				return new ConsumeItemResult { ItemInstanceId = instance.ItemInstanceId, RemainingUses = instance.RemainingUses.Value };
+				return new ConsumeItemResult { ItemInstanceId = instance.ItemInstanceId };
 			}, resultCallback, errorCallback);
 
 		public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest request, Action<ValidateGooglePlayPurchaseResult> resultCallback, Action<PlayFabError> errorCallback)
@@ -213,13 +206,13 @@ namespace PlayFab
 				try
 				{
 					if (offline)
-						throw Refuse(ServiceUnavailable, "Cannot reach the server", 503);
+						throw Refuse(ServiceUnavailable, "Cannot reach the server");
 					if (string.IsNullOrEmpty(PlayFabSettings.TitleId) && (!login || string.IsNullOrEmpty(requestTitleId)))
 						throw Refuse(InvalidTitleId, "A title id is required");
 					Load();
 					me = players.Find(p => p.Id == session);
 					if (!login && me == null)
-						throw Refuse(NotAuthenticated, "Must be logged in to call this method", 401);
+						throw Refuse(NotAuthenticated, "Must be logged in to call this method");
 					if (request == null)
 						throw Invalid("request");
 					result = handle();
@@ -241,8 +234,7 @@ namespace PlayFab
 			if (string.IsNullOrEmpty(key))
 				throw Invalid(kind);
 			Player player = Linked(kind, key);
-			bool created = player == null;
-			if (created)
+			if (player == null)
 			{
 				if (createAccount != true)
 					throw Refuse(AccountNotFound, "User not found");
@@ -252,12 +244,12 @@ namespace PlayFab
 			}
 			session = player.Id;
 			AuthKey = player.Id + "-" + NewId();
-			return new LoginResult { PlayFabId = player.Id, SessionTicket = AuthKey, NewlyCreated = created };
+			return new LoginResult { PlayFabId = player.Id, SessionTicket = AuthKey };
 		}
 
 		static ItemInstance Grant(CatalogItem item)
 		{
-			ItemInstance instance = new ItemInstance { ItemId = item.ItemId, ItemInstanceId = NewId(), ItemClass = item.ItemClass, CatalogVersion = item.CatalogVersion, PurchaseDate = Now, RemainingUses = (int?)item.Consumable?.UsageCount };
+			ItemInstance instance = new ItemInstance { ItemId = item.ItemId, ItemInstanceId = NewId(), ItemClass = item.ItemClass, PurchaseDate = Now, RemainingUses = (int?)item.Consumable?.UsageCount };
 			me.Inventory.Add(instance);
 			if (item.Bundle?.BundledVirtualCurrencies != null)
 				foreach (KeyValuePair<string, uint> pair in item.Bundle.BundledVirtualCurrencies)
@@ -265,18 +257,9 @@ namespace PlayFab
 			return instance;
 		}
 
-		static List<CatalogItem> Catalog(string version)
-		{
-			if (version != null && version != title.CatalogVersion)
-				throw Refuse(InvalidParams, $"Unknown catalog version {version}");
-			return title.Catalog;
-		}
-
 		static Player Linked(string kind, string key) => players.Find(p => p.Links.TryGetValue(kind, out string linked) && linked == key);
 
 		static int Balance(string currency) => me.VirtualCurrency.TryGetValue(currency, out int balance) ? balance : 0;
-
-		static Dictionary<string, V> Pick<V>(Dictionary<string, V> all, List<string> keys) => keys == null ? all : all.Where(p => keys.Contains(p.Key)).ToDictionary(p => p.Key, p => p.Value);
 
 		static string NewId() => Convert.ToHexString(RandomNumberGenerator.GetBytes(8));
 
@@ -310,7 +293,6 @@ namespace PlayFab
 			return refusal;
 		}
 
-		static Refusal Refuse(PlayFabErrorCode code, string message, int httpCode = 400)
-			=> new Refusal { Error = new PlayFabError { HttpCode = httpCode, HttpStatus = httpCode == 503 ? "ServiceUnavailable" : httpCode == 401 ? "Unauthorized" : "BadRequest", Error = code, ErrorMessage = message } };
+		static Refusal Refuse(PlayFabErrorCode code, string message) => new Refusal { Error = new PlayFabError { Error = code, ErrorMessage = message } };
 	}
 }
