@@ -53,12 +53,5 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static implicit operator ObscuredInt(int value) => new ObscuredInt(value);
 		public static implicit operator int(ObscuredInt value) => value.hidden ^ value.key;
 		public static ObscuredInt operator ++(ObscuredInt value) => value + 1;
-		public static ObscuredInt operator --(ObscuredInt value) => value - 1;
-
-		public override string ToString() => ((int)this).ToString();
-
-		public override bool Equals(object obj) => obj is ObscuredInt other ? (int)other == this : obj is int plain && plain == this;
-
-		public override int GetHashCode() => ((int)this).GetHashCode();
 	}
 }

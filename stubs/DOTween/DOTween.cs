@@ -7,7 +7,7 @@ using Object = UnityEngine.Object;
 
 namespace DG.Tweening
 {
-	public enum Ease { Linear, InQuad, OutQuad }
+	public enum Ease { Linear, OutQuad }
 
 	public delegate void TweenCallback();
 
@@ -54,7 +54,7 @@ namespace DG.Tweening
 				begin?.Invoke();
 			}
 			float t = duration <= 0 ? 1 : Math.Min(1, (elapsed - delay) / duration);
-			apply(ease == Ease.InQuad ? t * t : ease == Ease.OutQuad ? t * (2 - t) : t);
+			apply(ease == Ease.OutQuad ? t * (2 - t) : t);
 			return t >= 1;
 		}
 	}

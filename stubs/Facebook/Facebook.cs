@@ -24,7 +24,6 @@ namespace Facebook.Unity
 	public class AccessToken
 	{
 		public string TokenString { get; internal set; }
-		public static AccessToken CurrentAccessToken { get; internal set; }
 	}
 
 	public static class FB
@@ -35,10 +34,8 @@ namespace Facebook.Unity
 		{
 			Engine.Later(() =>
 			{
-				string user = "fb-" + SystemInfo.deviceUniqueIdentifier;
-				AccessToken.CurrentAccessToken = new AccessToken { TokenString = user };
 				IsLoggedIn = true;
-				callback?.Invoke(new LoginResult { AccessToken = AccessToken.CurrentAccessToken });
+				callback?.Invoke(new LoginResult { AccessToken = new AccessToken { TokenString = "fb-" + SystemInfo.deviceUniqueIdentifier } });
 			});
 		}
 	}

@@ -1,18 +1,15 @@
-// Stand-in for the GameAnalytics SDK: each event is kept as a line in Events and printed.
+// Stand-in for the GameAnalytics SDK: each event is printed as a line.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace GameAnalyticsSDK
 {
-	public enum GAResourceFlowType { Source, Sink }
+	public enum GAResourceFlowType { Source }
 
-	public enum GAErrorSeverity { Debug, Info, Warning, Error, Critical }
+	public enum GAErrorSeverity { Warning, Error }
 
 	public static class GameAnalytics
 	{
-		public static readonly List<string> Events = new List<string>();
-
 		public static void NewResourceEvent(GAResourceFlowType flowType, string currency, float amount, string itemType, string itemId) =>
 			Record("Resource " + flowType + " " + currency + " " + amount.ToString(CultureInfo.InvariantCulture) + " " + itemType + " " + itemId);
 
@@ -21,10 +18,6 @@ namespace GameAnalyticsSDK
 		public static void NewBusinessEventGooglePlay(string currency, int amount, string itemType, string itemId, string cartType, string receipt, string signature) =>
 			Record("Business " + currency + " " + amount + " " + itemType + " " + itemId + " " + cartType);
 
-		static void Record(string line)
-		{
-			Events.Add(line);
-			Console.WriteLine("[GameAnalytics] " + line);
-		}
+		static void Record(string line) => Console.WriteLine("[GameAnalytics] " + line);
 	}
 }

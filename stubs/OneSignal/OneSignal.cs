@@ -16,7 +16,7 @@ using UnityEngine;
 
 public static class OneSignal
 {
-	public enum LOG_LEVEL { NONE, FATAL, ERROR, WARN, INFO, DEBUG, VERBOSE }
+	public enum LOG_LEVEL { DEBUG }
 
 	public delegate void NotificationReceived(string message, Dictionary<string, object> additionalData, bool isActive);
 	public delegate void IdsAvailable(string playerID, string pushToken);

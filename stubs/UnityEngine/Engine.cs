@@ -19,6 +19,7 @@ namespace EngineHost
 		static readonly List<Action> answers = new List<Action>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 		static readonly List<(MonoBehaviour target, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
+		static float time;
 
 		/// <summary>Raised once a frame with its game time, after Update.</summary>
 		internal static event Action<float> Ticked;
@@ -33,7 +34,7 @@ namespace EngineHost
 		public static void Step()
 		{
 			Time.deltaTime = FrameTime * Time.timeScale;
-			Time.time += Time.deltaTime;
+			time += Time.deltaTime;
 
 			Action[] arrived = answers.ToArray();
 			answers.Clear();
@@ -57,7 +58,7 @@ namespace EngineHost
 			float delta = Time.deltaTime;
 			Guard(() => Ticked?.Invoke(delta));
 
-			foreach (var due in invokes.Where(i => i.time <= Time.time).ToArray())
+			foreach (var due in invokes.Where(i => i.time <= time).ToArray())
 			{
 				invokes.Remove(due);
 				if (!due.target.destroyed)
@@ -105,7 +106,7 @@ namespace EngineHost
 		/// <summary>Hands a service's answer to the next frame, as a reply over the network arrives.</summary>
 		internal static void Later(Action answer) => answers.Add(answer);
 
-		internal static void Schedule(MonoBehaviour target, string method, float delay) => invokes.Add((target, method, Time.time + delay));
+		internal static void Schedule(MonoBehaviour target, string method, float delay) => invokes.Add((target, method, time + delay));
 
 		static List<Component> Live() => Scene().SelectMany(g => g.components).Where(IsLive).ToList();
 

@@ -33,7 +33,7 @@ namespace UnityEngine
 		static GameObject Clone(GameObject source, Dictionary<Object, Object> map)
 		{
 			var copy = new GameObject(source.name, false);
-			copy.SetActive(source.activeSelf);
+			copy.SetActive(source.active);
 			map[source] = copy;
 			map[source.transform] = copy.transform;
 			foreach (Component c in source.components)
@@ -84,9 +84,7 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal bool scene;
-		bool active = true;
-
-		public GameObject() : this("New Game Object") { }
+		internal bool active = true;
 
 		public GameObject(string name) : this(name, true) { }
 
@@ -100,8 +98,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get; }
-
-		public bool activeSelf => active;
 
 		public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -126,7 +122,7 @@ namespace UnityEngine
 			foreach (Component c in components.ToArray())
 				c.Switch(enabling);
 			foreach (Transform child in transform.children.ToArray())
-				if (child.gameObject.activeSelf)
+				if (child.gameObject.active)
 					child.gameObject.Notify(enabling);
 		}
 
@@ -151,8 +147,6 @@ namespace UnityEngine
 			components.Add(component);
 			return component;
 		}
-
-		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
 		public Component AddComponent(Type type)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's PlayerPrefs: int, float and string values in one readable file under Application.persistentDataPath.
+// Stand-in for the Unity engine's PlayerPrefs: int and string values in one readable file under Application.persistentDataPath.
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -10,7 +10,6 @@ namespace UnityEngine
 		class Store
 		{
 			public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
 			public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
 		}
 
@@ -29,12 +28,11 @@ namespace UnityEngine
 			}
 		}
 
-		public static bool HasKey(string key) => Values.ints.ContainsKey(key) || Values.floats.ContainsKey(key) || Values.strings.ContainsKey(key);
+		public static bool HasKey(string key) => Values.ints.ContainsKey(key) || Values.strings.ContainsKey(key);
 
 		public static void DeleteKey(string key)
 		{
 			Values.ints.Remove(key);
-			Values.floats.Remove(key);
 			Values.strings.Remove(key);
 		}
 
@@ -46,12 +44,6 @@ namespace UnityEngine
 			Values.ints[key] = value;
 		}
 
-		public static void SetFloat(string key, float value)
-		{
-			DeleteKey(key);
-			Values.floats[key] = value;
-		}
-
 		public static void SetString(string key, string value)
 		{
 			DeleteKey(key);
@@ -59,8 +51,6 @@ namespace UnityEngine
 		}
 
 		public static int GetInt(string key, int defaultValue = 0) => Values.ints.TryGetValue(key, out int value) ? value : defaultValue;
-
-		public static float GetFloat(string key, float defaultValue = 0) => Values.floats.TryGetValue(key, out float value) ? value : defaultValue;
 
 		public static string GetString(string key, string defaultValue = "") => Values.strings.TryGetValue(key, out string value) ? value : defaultValue;
 

@@ -47,8 +47,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static T Load<T>(string path) where T : Object => Load(path) as T;
-
 		public static void UnloadUnusedAssets() { }
 	}
 

@@ -9,7 +9,7 @@ using UnityEngine;
 
 namespace VoxelBusters.NativePlugins
 {
-	public enum eBillingTransactionState { PURCHASED, FAILED, RESTORED, REFUNDED }
+	public enum eBillingTransactionState { PURCHASED, FAILED }
 
 	public enum eBillingTransactionVerificationState { NOT_CHECKED, SUCCESS, FAILED }
 
@@ -23,7 +23,6 @@ namespace VoxelBusters.NativePlugins
 
 	public class BillingTransaction
 	{
-		public string ProductIdentifier;
 		public eBillingTransactionState TransactionState;
 		public eBillingTransactionVerificationState VerificationState;
 		public string RawPurchaseData;
@@ -85,7 +84,7 @@ namespace VoxelBusters.NativePlugins
 		public void BuyProduct(string productId)
 		{
 			bool offline = Application.internetReachability == NetworkReachability.NotReachable;
-			BillingTransaction transaction = new BillingTransaction { ProductIdentifier = productId, TransactionState = eBillingTransactionState.FAILED, VerificationState = eBillingTransactionVerificationState.NOT_CHECKED };
+			BillingTransaction transaction = new BillingTransaction { TransactionState = eBillingTransactionState.FAILED, VerificationState = eBillingTransactionVerificationState.NOT_CHECKED };
 			if (offline)
 				transaction.Error = "Cannot reach the store";
 			else if (Find(productId) == null)
