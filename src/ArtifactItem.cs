@@ -117,7 +117,7 @@ public class ArtifactItem : IData {
 
 		// id is used as a position in the bundled artifact list, so ids must follow that file's
 		// order from 0.
-		effectQuantity = float.Parse(xml2.Item(id).FirstChild.InnerText);
+		effectQuantity = float.Parse(xml2.Item(id).FirstChild.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 		expressionSymbol = xmlNodes.Item(0).ChildNodes.Item(5).InnerText;
 		effectDescription = xmlNodes.Item(0).ChildNodes.Item(6).InnerText;
 
@@ -177,7 +177,7 @@ public class ArtifactItem : IData {
 						}
 						else
 						{
-							upgradeCost = (int)Mathf.Pow(currentLvl, float.Parse(n.InnerText));
+							upgradeCost = (int)Mathf.Pow(currentLvl, float.Parse(n.InnerText, System.Globalization.CultureInfo.InvariantCulture));
 						}
 						break;
 					// Gets the new cost only if this node comes after upgradecost among the

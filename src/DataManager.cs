@@ -388,8 +388,8 @@ public class DataManager : MonoBehaviour
 		IData dataMission;
 
 		// Known objects are moved to the front or back by their Unity ToString name; renaming the
-		// GameObject or component silently drops it from this order. The loop bound is fixed
-		// first, so moves can skip or repeat an element.
+		// GameObject or component silently drops it from this order. An object moved to the back
+		// leaves the loop's range, and the object that takes its place is checked next.
 		for(var i=0; i<numDataObjects; i++)
 		{
 			if(DataObjects[i].ToString() == "GameController (GameController)")
@@ -415,6 +415,9 @@ public class DataManager : MonoBehaviour
 				// LevelController and MissionManager move to the end so they load after the data
 				// they depend on.
 				DataObjects.Add(dataLevelController);
+				i--;
+				numDataObjects--;
+				continue;
 			}
 
 			if(DataObjects[i].ToString() == "MissionsManager (MissionManager)")
@@ -422,6 +425,8 @@ public class DataManager : MonoBehaviour
 				dataMission = DataObjects[i];
 				DataObjects.Remove(dataMission);
 				DataObjects.Add(dataMission);
+				i--;
+				numDataObjects--;
 			}
 		}
 	}
@@ -498,6 +503,8 @@ public class DataManager : MonoBehaviour
 				objectsCaptain = ReseteableObjects[i];
 				ReseteableObjects.Remove(objectsCaptain);
 				ReseteableObjects.Add(objectsCaptain);
+				i--;
+				numReseteables--;
 			}
 		}
 	}
