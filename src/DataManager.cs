@@ -327,18 +327,13 @@ public class DataManager : MonoBehaviour
 			}
 		}
 
-		// Artifacts are restored only up to the first missing index, at most 100, while upload
-		// checks every artifact slot without stopping at a gap.
-		for(int i=0; i<100; i++)
+		// Artifacts are restored like the upload sends them: every slot, without stopping at a gap.
+		for(int i=0; i<ArtifactsManager.NUM_TOTAL_ARTIFACTS; i++)
 		{
 			if(result.Data.ContainsKey(GlobalConstants.ART_ID + i))
 			{
 				Debug.Log ("[CloudPrefs] Artifact Key: " + GlobalConstants.ART_ID + i + " | " + result.Data[GlobalConstants.ART_ID + i].Value);
 				PlayerPrefs.SetString (GlobalConstants.ART_ID + i, result.Data[GlobalConstants.ART_ID + i].Value);
-			}
-			else
-			{
-				break;
 			}
 		}
 

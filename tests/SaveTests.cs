@@ -15,7 +15,7 @@ public class SaveTests
 	{
 		Isolated.Run(this, nameof(PlayAndUpload));
 		Directory.Delete(Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH"), true);
-		Assert.Equal("money 500, fame 100, artifacts 2, treasures 2, slots 4", Isolated.Again(this, nameof(Download)));
+		Assert.Equal("money 500, fame 100, artifacts 3, treasures 2, slots 4", Isolated.Again(this, nameof(Download)));
 	}
 
 	private void PlayAndUpload()
@@ -32,6 +32,11 @@ public class SaveTests
 
 		Assert.Equal("Progress uploaded!", Game.Text(Popup + "InfoText"));
 		Assert.NotNull(Host.Commands.Find(Popup + "ReUploadButton"));
+
+		// An earlier upload left a gap before the player's fourth artifact.
+		PlayFab.PlayFabClientAPI.UpdateUserData(new PlayFab.ClientModels.UpdateUserDataRequest { Data = new System.Collections.Generic.Dictionary<string, string>
+			{ [GlobalConstants.ART_ID + 3] = Game.Artifact(12, "ENEMY_GOLD_VALUE", 2), [GlobalConstants.NUM_ARTIFACTS] = "4" } }, null, null);
+		Game.Run("wait 0.02");
 	}
 
 	private string Download()
