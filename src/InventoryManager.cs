@@ -132,7 +132,7 @@ public class InventoryManager : MonoBehaviour, IData {
         treasurestEffectsText.gameObject.SetActive(false);
 
         slotSize = slotPrefab.GetComponent<RectTransform>().rect.size.x;
-        artifactsContainer.GetComponent<GridLayoutGroup>().cellSize.Set(slotSize, slotSize);
+        artifactsContainer.GetComponent<GridLayoutGroup>().cellSize = new Vector2(slotSize, slotSize);
     }
 
     //Añade un artefacto a la lista de los obtenidos por el jugador

@@ -21,6 +21,7 @@ public class InventoryTests
 		Game.Start();
 		Game.Run("wait 3", "click Menu/UI/Bottom/Menu/InventoryButton");
 
+		Assert.Equal(120f, Game.Find<GridLayoutGroup>("InventoryCanvas/ArtifactsScrollView/Content").cellSize.y);
 		Assert.Equal(new[] { "Artifact 3", "Artifacts", "Lvl 4", "<b>+2%</b> tap_damage\n<color=#454583FF>Crew DPS: 40% (+10%)</color>", "+0.5%", "No limit" },
 			new[] { Game.Text(Description + "TreasureName"), Game.Text(Description + "TreasureType"), Game.Text("InventoryCanvas/SelectedTreasure/Canvas/LvlText"),
 				Game.Text(Description + "EffectsText"), Game.Text(Description + "NextLvlText"), Game.Text(Description + "MaxLvlText") });

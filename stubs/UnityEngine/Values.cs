@@ -11,8 +11,6 @@ namespace UnityEngine
 		public float x, y;
 
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
-
-		public void Set(float newX, float newY) { x = newX; y = newY; }
 	}
 
 	public struct Vector3
