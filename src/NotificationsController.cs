@@ -156,7 +156,7 @@ public class NotificationsController : MonoBehaviour, IData {
 			};
 			ntf_WarehouseFull ["template_id"] = ID_WAREHOUSE_FULL;
 			// The "U" format gives universal full date and time.
-			ntf_WarehouseFull ["send_after"] = DateTime.Now.ToUniversalTime().AddHours(warehouseSpaceToBeFilled).ToString("U");
+			ntf_WarehouseFull ["send_after"] = DateTime.Now.ToUniversalTime().AddHours(warehouseSpaceToBeFilled).ToString("U", System.Globalization.CultureInfo.InvariantCulture);
 
 
 			// The reminder is posted when the old one was removed or none is stored. Either way,
@@ -179,7 +179,7 @@ public class NotificationsController : MonoBehaviour, IData {
 			userID
 		};
 		ntf_3Days ["template_id"] = ID_3_DAYS;
-		ntf_3Days ["send_after"] = DateTime.Now.ToUniversalTime().AddDays(3).ToString("U");
+		ntf_3Days ["send_after"] = DateTime.Now.ToUniversalTime().AddDays(3).ToString("U", System.Globalization.CultureInfo.InvariantCulture);
 
 
 		// This keeps two 3-day reminders from being queued while an earlier one is still pending.
@@ -195,7 +195,7 @@ public class NotificationsController : MonoBehaviour, IData {
 		};
 		ntf_GoldBoost ["template_id"] = ID_GOLD_BOOST;
 		// The delay is the number of seconds left until the bonus video can be watched again.
-		ntf_GoldBoost ["send_after"] = DateTime.Now.ToUniversalTime().AddSeconds(GoldVideo.GetTimeLeftToEnableVideo()).ToString("U");
+		ntf_GoldBoost ["send_after"] = DateTime.Now.ToUniversalTime().AddSeconds(GoldVideo.GetTimeLeftToEnableVideo()).ToString("U", System.Globalization.CultureInfo.InvariantCulture);
 
 		OneSignal.PostNotification(ntf_GoldBoost, OnPostNotificationGoldBonusSuccess, OnPostNotificationFailure);
 	}

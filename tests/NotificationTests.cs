@@ -49,6 +49,7 @@ public class NotificationTests
 		PlayerPrefs.SetInt(GlobalConstants.TUTORIAL_STATUS_ + 0, 1);
 		PlayerPrefs.SetInt(GlobalConstants.WAREHOUSE_BOXES, 2);
 		Game.Start();
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
 		Game.Run("wait 3");
 		Assert.True(PlayerPrefs.HasKey("firstTime"));
 	}

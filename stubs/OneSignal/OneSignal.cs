@@ -58,7 +58,7 @@ public static class OneSignal
 		n.include_player_ids = Field("include_player_ids") is IEnumerable ids && !(ids is string) ? ids.Cast<object>().Select(p => p?.ToString()).Where(p => !string.IsNullOrEmpty(p)).ToList() : new List<string>();
 		string when = Field("send_after")?.ToString(), error = Application.internetReachability == NetworkReachability.NotReachable ? "No internet connection"
 			: n.include_player_ids.Count == 0 ? "include_player_ids is empty"
-			: when != null && !DateTime.TryParseExact(when, "U", CultureInfo.CurrentCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out n.send_after) ? "send_after is invalid" : null;
+			: when != null && !DateTime.TryParseExact(when, "U", CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out n.send_after) ? "send_after is invalid" : null;
 		if (error != null)
 		{
 			Console.WriteLine("[OneSignal] Failed to post " + n.template_id + ": " + error);
