@@ -89,8 +89,8 @@ public class StoreController : MonoBehaviour
         Billing.DidFinishProductPurchaseEvent -= OnRealPurchaseSucceded;
         Billing.DidFinishProductPurchaseEvent += OnRealPurchaseSucceded;
 
-        // Consumption runs before the catalog load. On success, or when offline or logged out, the
-        // chain goes on to LoadCatalog.
+        // Consumption runs before the catalog load. On success or failure, or when offline or logged
+        // out, the chain goes on to LoadCatalog.
         ConsumePurchasedItems();
     }
 
@@ -99,7 +99,7 @@ public class StoreController : MonoBehaviour
         if (PlayFabClientAPI.IsClientLoggedIn() && InternetChecker.IsConnected(false))
         {
             GetUserInventoryRequest inventoryRequest = new GetUserInventoryRequest();
-            PlayFabClientAPI.GetUserInventory(inventoryRequest, ProcessPurchasedItems, OnPlayFabError);
+            PlayFabClientAPI.GetUserInventory(inventoryRequest, ProcessPurchasedItems, ProcessPurchasedItemsFailed);
         }
         else
         {
@@ -198,7 +198,7 @@ public class StoreController : MonoBehaviour
         if (!isCatalogLoaded && InternetChecker.IsConnected(false))
         {
             GetCatalogItemsRequest request = new GetCatalogItemsRequest();
-            PlayFabClientAPI.GetCatalogItems(request, ConstructCatalog, OnPlayFabError);
+            PlayFabClientAPI.GetCatalogItems(request, ConstructCatalog, OnCatalogRequestFailed);
         }
         else
         {
@@ -216,6 +216,16 @@ public class StoreController : MonoBehaviour
             {
                 Debug.Log("[Store] Catalog was already loaded");
             }
+        }
+    }
+
+    void OnCatalogRequestFailed(PlayFabError error)
+    {
+        OnPlayFabError(error);
+
+        if (OnCatalogConstructionFailed != null)
+        {
+            OnCatalogConstructionFailed();
         }
     }
 
@@ -246,6 +256,11 @@ public class StoreController : MonoBehaviour
             Debug.Log("[Store] Item request failed: " + error);
 
             GameAnalyticsSDK.GameAnalytics.NewErrorEvent(GameAnalyticsSDK.GAErrorSeverity.Warning, "[Store] Item request failed: " + error);
+
+            if (OnCatalogConstructionFailed != null)
+            {
+                OnCatalogConstructionFailed();
+            }
         }
         else
         {
@@ -383,7 +398,7 @@ public class StoreController : MonoBehaviour
     {
         Debug.Log("[Store] Successful Virtual purchase");
 
-        GameAnalyticsSDK.GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Source, VC, itemVirtualPrice, itemType, itemID);
+        GameAnalyticsSDK.GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Sink, VC, itemVirtualPrice, itemType, itemID);
 
         for (int i = 0; i < result.Items.Count; i++)
         {
@@ -429,15 +444,14 @@ public class StoreController : MonoBehaviour
         {
             Debug.Log("[Store] Consuming item: " + vItemInstanceID + " || " + itemCatalogID);
 
-            // Overwrites the shared itemID. OnVirtualItemConsumed reports whichever ID was set
-            // last.
+            // The shared itemID keeps the last item sent; each consume callback reports its own item.
             itemID = itemCatalogID;
 
             ConsumeItemRequest request = new ConsumeItemRequest();
             // Removes a single use per call, even if the instance has more.
             request.ConsumeCount = 1;
             request.ItemInstanceId = vItemInstanceID;
-            PlayFabClientAPI.ConsumeItem(request, OnVirtualItemConsumed, OnVirtualItemConsumeFailed);
+            PlayFabClientAPI.ConsumeItem(request, result => OnVirtualItemConsumed(result, itemCatalogID), OnVirtualItemConsumeFailed);
         }
         else
         {
@@ -448,14 +462,14 @@ public class StoreController : MonoBehaviour
         }
     }
 
-    static void OnVirtualItemConsumed(ConsumeItemResult result)
+    static void OnVirtualItemConsumed(ConsumeItemResult result, string itemCatalogID)
     {
-        Debug.Log("[Store] Item successfully consumed: " + result.ItemInstanceId + " || " + itemID);
+        Debug.Log("[Store] Item successfully consumed: " + result.ItemInstanceId + " || " + itemCatalogID);
         BuyConfirmation.ShowLoading(false);
 
         if (OnSuccessfulVirtualPurchase != null)
         {
-            OnSuccessfulVirtualPurchase(itemID);
+            OnSuccessfulVirtualPurchase(itemCatalogID);
         }
     }
 
@@ -482,9 +496,11 @@ public class StoreController : MonoBehaviour
         itemID = itemDetails.catalogItem.ItemId;
         itemPurchasePrice = itemDetails.itemPriceValue;
         itemType = itemDetails.catalogItem.ItemClass;
-        // The indexer throws if the bundle has no entry for the virtual currency code, and Bundle
-        // must be non-null. Gem counts are read this way for every real purchase.
-        gemsQuantity = itemDetails.catalogItem.Bundle.BundledVirtualCurrencies[VC];
+        // Gem counts are read this way for every real purchase; an item whose bundle holds no
+        // virtual currency brings 0 gems.
+        gemsQuantity = 0;
+        if (itemDetails.catalogItem.Bundle != null && itemDetails.catalogItem.Bundle.BundledVirtualCurrencies != null)
+            itemDetails.catalogItem.Bundle.BundledVirtualCurrencies.TryGetValue(VC, out gemsQuantity);
         itemCurrencyCode = itemDetails.itemCurrencyCode;
 
         BuyConfirmation.ShowLoading(true);

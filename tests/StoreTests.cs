@@ -21,8 +21,8 @@ public class StoreTests
 	{
 		Game.Start();
 		Game.Run("wait 3");
-		PlayFabClientAPI.AddUserVirtualCurrency(new AddUserVirtualCurrencyRequest { VirtualCurrency = "GM", Amount = 450 }, null, null);
-		foreach (var (item, price) in new[] { ("gold_chest", 20), ("random_treasure", 30), ("power_idol", 500) })
+		PlayFabClientAPI.AddUserVirtualCurrency(new AddUserVirtualCurrencyRequest { VirtualCurrency = "GM", Amount = 490 }, null, null);
+		foreach (var (item, price) in new[] { ("gold_chest", 20), ("random_treasure", 30), ("power_idol", 500), ("skill_autotap", 40) })
 			PlayFabClientAPI.PurchaseItem(new PurchaseItemRequest { ItemId = item, VirtualCurrency = "GM", Price = price }, null, null);
 		Game.Run("wait 0.1");
 	}
@@ -37,7 +37,7 @@ public class StoreTests
 		Game.Start();
 		Game.Run("wait 3");
 
-		Assert.Equal(new[] { "power_idol", "gold_chest" }, succeeded);
+		Assert.Equal(new[] { "power_idol", "gold_chest", "skill_autotap" }, succeeded);
 		Assert.Equal(new[] { "power_idol", "random_treasure" }, Game.Server().Inventory.Select(i => i.ItemId).OrderBy(i => i));
 		Assert.Equal(new[] { "gold_chest", "random_treasure" }, StoreController.consumableItems.Select(i => i.ItemId));
 		Assert.Equal(new[] { "gems_100 99 $0.99", "gems_550 499 $4.99", "pirate_pack 299 $2.99" }, StoreController.gemItems.Concat(StoreController.packItems)

@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace GameAnalyticsSDK
 {
-	public enum GAResourceFlowType { Source }
+	public enum GAResourceFlowType { Source, Sink }
 
 	public enum GAErrorSeverity { Warning, Error }
 
