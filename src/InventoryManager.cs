@@ -639,18 +639,12 @@ public class InventoryManager : MonoBehaviour, IData {
                         loadedXMLs.Add(getInfo);
                         AddArtifactToInventory(getInfo);
                         ArtifactsManager.IDsOwned.Add(allArtifacts[allArtifacts.Count - 1].id);
-
-                        // The DPS effect is only recomputed when the entry with the last saved
-                        // index is actually added. If that entry is missing or is a duplicate, the
-                        // recompute does not run here.
-                        if (i + 1 == numArtifacts) {
-                            //Bit más adelante, cuando ya estén añadidos todos los artefactos
-                            ArtifactsManager.UpdateDPSEffect();
-                        }
                     }
                 }
             }
 
+            //Bit más adelante, cuando ya estén añadidos todos los artefactos
+            ArtifactsManager.UpdateDPSEffect();
             loadedXMLs.Clear();
         }
 

@@ -108,6 +108,7 @@ public class NotificationsController : MonoBehaviour, IData {
 			} else {
 				Debug.Log("Wasn't able to remove notification " + type + ": " + id);
 			}
+			response.Close();
 
 		} catch (WebException exception) {
 
