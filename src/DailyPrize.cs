@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using GameAnalyticsSDK;
+using CodeStage.AntiCheat.ObscuredTypes;
 
 public class DailyPrize : MonoBehaviour
 {
@@ -142,8 +143,11 @@ public class DailyPrize : MonoBehaviour
 			request.VirtualCurrency = StoreController.VC;
 			request.Amount = (int)quantity;
 			PlayFab.PlayFabClientAPI.AddUserVirtualCurrency (request, OnVirtualCurrencySuccesful, OnVirtualCurrencyFailed);
-		} else
+		} else {
 			Debug.Log ("[Daily Prize] Can't recieve gems if the user is not logged in");
+			// The gem day is offered again on the next day's claim.
+			ObscuredPrefs.SetInt (Global.GlobalConstants.LAST_REWARD, day - 1);
+		}
 	}
 
 	void OnVirtualCurrencySuccesful(PlayFab.ClientModels.ModifyUserVirtualCurrencyResult result)
@@ -157,6 +161,7 @@ public class DailyPrize : MonoBehaviour
 	void OnVirtualCurrencyFailed(PlayFab.PlayFabError error){
 		Debug.Log ("[Daily Prize] Failed to give gems: " + error.ErrorMessage);
 		BuyConfirmation.ShowLoading (false);
+		ObscuredPrefs.SetInt (Global.GlobalConstants.LAST_REWARD, day - 1);
 	}
 
 	void GrantGoldBoost(){

@@ -171,13 +171,15 @@ public class DailyPrizeController : MonoBehaviour
         //Si se le puede robar dependiendo de los días que hayan pasado
         else if (availableReward > 0 && !daily_prizes[availableReward - 1].isClaimed)
         {
-            if (onClaimPrize != null)
-                onClaimPrize(availableReward);
             daily_prizes[availableReward - 1].isClaimed = true;
             Debug.Log("[DPC] Reward [" + daily_prizes[availableReward - 1] + "] Claimed!");
             ObscuredPrefs.SetInt(Global.GlobalConstants.LAST_REWARD, availableReward);
             string saveTime = timer.ToString(FMT);
             ObscuredPrefs.SetString(Global.GlobalConstants.LAST_REWARD_TIME, saveTime);
+            // The prize is handed out after the claim is saved, so a prize that can't be given can
+            // take its day back.
+            if (onClaimPrize != null)
+                onClaimPrize(availableReward);
         }
         else if (availableReward <= lastReward)
         {

@@ -28,18 +28,27 @@ public class DailyRewardTests
 	[Fact]
 	public void EachFollowingDayTheButtonClaimsThatDaysPrize()
 	{
-		Isolated.Run(this, nameof(ClaimOnDay), 1);
-		Assert.Equal("gold x1.2, dps x1, gems 100, treasures 0", Isolated.Again(this, nameof(ClaimOnDay), 2));
-		Assert.Equal("gold x1.2, dps x1, gems 150, treasures 0", Isolated.Again(this, nameof(ClaimOnDay), 3));
-		Assert.Equal("gold x1.2, dps x1.25, gems 150, treasures 0", Isolated.Again(this, nameof(ClaimOnDay), 4));
-		Assert.Equal("gold x1.2, dps x1.25, gems 150, treasures 1", Isolated.Again(this, nameof(ClaimOnDay), 5));
+		Isolated.Run(this, nameof(ClaimOnDay), 1, false);
+		Assert.Equal("gold x1.2, dps x1, gems 100, treasures 0", Isolated.Again(this, nameof(ClaimOnDay), 2, false));
+		Assert.Equal("gold x1.2, dps x1, gems 150, treasures 0", Isolated.Again(this, nameof(ClaimOnDay), 3, false));
+		Assert.Equal("gold x1.2, dps x1.25, gems 150, treasures 0", Isolated.Again(this, nameof(ClaimOnDay), 4, false));
+		Assert.Equal("gold x1.2, dps x1.25, gems 150, treasures 1", Isolated.Again(this, nameof(ClaimOnDay), 5, false));
 	}
 
-	private string ClaimOnDay(int day)
+	[Fact]
+	public void GemsThatCouldNotBeGivenAreOfferedAgainTheNextDay()
+	{
+		Isolated.Run(this, nameof(ClaimOnDay), 1, false);
+		Isolated.Again(this, nameof(ClaimOnDay), 2, false);
+		Assert.Equal("gold x1.2, dps x1, gems 100, treasures 0", Isolated.Again(this, nameof(ClaimOnDay), 3, true));
+		Assert.Equal("gold x1.2, dps x1, gems 150, treasures 0", Isolated.Again(this, nameof(ClaimOnDay), 4, false));
+	}
+
+	private string ClaimOnDay(int day, bool offline)
 	{
 		Environment.SetEnvironmentVariable("PLAYFAB_TIME_SHIFT_HOURS", (24 * (day - 1)).ToString());
 		Game.Start();
-		Game.Run("wait 3", "click " + Screen + "/Collect_Button", "wait 5", "pause");
+		Game.Run("wait 3", offline ? "offline" : "online", "click " + Screen + "/Collect_Button", "wait 5", "online", "pause");
 		return "gold x" + PlayerPrefs.GetString(GlobalConstants.GOLD_DAILY_BONUS) + ", dps x" + PlayerPrefs.GetString(GlobalConstants.DPS_DAILY_BONUS)
 			+ ", gems " + Game.Server().VirtualCurrency["GM"] + ", treasures " + InventoryManager.allTreasures.Count;
 	}
