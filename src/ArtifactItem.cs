@@ -2,9 +2,6 @@ using System.Xml;
 using UnityEngine;
 using System;
 
-#pragma warning disable 219
-#pragma warning disable 414
-
 /// <summary>
 /// One artifact's state, read from its own saved XML plus the bundled artifact table, and pushed
 /// into static game effect fields.

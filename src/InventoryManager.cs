@@ -359,7 +359,7 @@ public class InventoryManager : MonoBehaviour, IData {
         }
 
         string sign = string.Empty; //El signo del texto, positivo, negativo, o nada
-        string treasureEffectsLine = string.Empty; ; //El texto de los efectos a mostrar
+        string treasureEffectsLine = string.Empty; //El texto de los efectos a mostrar
 
         //Para cada uno de los efectos del tesoro, si el efecto es positivo el signo será +
         for (int i = 0; i < allTreasures[id].numEffects; i++) {

@@ -33,8 +33,6 @@ public class NotificationsController : MonoBehaviour, IData {
 	private bool wasNotifRemoved_Warehouse = false;
 	private bool wasNotifRemoved_Gold = false;
 
-	private static Dictionary<string, int> adw;
-
 	private void Awake() {
 		DataManager.DataObjects.Add (this);
 	}

@@ -1,17 +1,11 @@
 using UnityEngine;
 
-#pragma warning disable 219
-
 /// <summary>
 /// Forwards every OnGUI pass to the Reporter on this same GameObject.
 /// </summary>
 public class ReporterGUI : MonoBehaviour
 {
     private Reporter reporter;
-
-	public ReporterGUI()
-	{
-	}
 
 	private void Awake()
     {

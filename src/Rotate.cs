@@ -1,14 +1,8 @@
 using UnityEngine;
 
-#pragma warning disable 219
-
 public class Rotate : MonoBehaviour
 {
     private Vector3 angle;
-
-	public Rotate()
-	{
-	}
 
 	/// <summary>
 	/// Starts from the current rotation, so the spin continues from the placed pose.
