@@ -127,15 +127,12 @@ public class ArtifactItem : IData {
 		baseDPS = int.Parse(xml2.Item(id).FirstChild.Attributes["basedps"].Value);
 		currentDPS = baseDPS * currentLvl;
 
-		int maxLevel;
-
 		// A maxlevel value that is not an integer becomes -1.
-		if (!int.TryParse(xml2.Item(id).FirstChild.Attributes["maxlevel"].Value, out maxLevel))
+		if (!int.TryParse(xml2.Item(id).FirstChild.Attributes["maxlevel"].Value, out maxLvl))
 		{
-			maxLevel = -1;
+			maxLvl = -1;
 		}
 
-		maxLvl = maxLevel;
 		artifactImage = ArtifactsManager.GetImageByID(id);
 
 		frameImage = Global.GlobalVariables.GetImageByString("t_legendario");

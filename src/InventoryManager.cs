@@ -95,7 +95,7 @@ public class InventoryManager : MonoBehaviour, IData {
         //Posición inicial
         inside = new Vector3(0.0f, 0.0f);
         //Posición oculto
-        outside = new Vector3((float)Screen.width + this.GetComponent<RectTransform>().rect.width * 1.5f, 94.0f);
+        outside = new Vector3(Screen.width + this.GetComponent<RectTransform>().rect.width * 1.5f, 94.0f);
 
         //Cargamos los objetos del inventario en los objetos (público y estático)
         artifactsContainer = artifactsContainerGO;
@@ -234,10 +234,10 @@ public class InventoryManager : MonoBehaviour, IData {
         GameObject emptySlot = GameObject.Instantiate(emptySlotPlaceholder);
         // A zero-duration tween sets the scale to 0 at once. The later tween then grows the slot
         // to full size over 0.8 seconds.
-        ShortcutExtensions.DOScale(emptySlot.transform, 0.0f, 0.0f);
+        emptySlot.transform.DOScale(0.0f, 0.0f);
         emptySlot.transform.SetParent(treasuresContainer.transform);
         allEmptySlots.Add(emptySlot);
-        ShortcutExtensions.DOScale(emptySlot.transform, 1.0f, 0.8f);
+        emptySlot.transform.DOScale(1.0f, 0.8f);
     }
 
     private static void RemoveEmptySlot() {

@@ -296,7 +296,7 @@ public class StoreController : MonoBehaviour
                         priceValue = (int)(regProductsList[productIndex].Price * 100);
                         // The static code is assigned only when a match is found. An unmatched gem
                         // or pack item is stored with the code left from an earlier match.
-                        itemCurrencyCode = (string)regProductsList[productIndex].CurrencyCode;
+                        itemCurrencyCode = regProductsList[productIndex].CurrencyCode;
                     }
                 }
 
