@@ -99,7 +99,7 @@ public class ArtifactItem : IData {
 	public void LoadData()
 	{
 		XmlNodeList xmlNodes = xmlInfo.ChildNodes;
-		XmlNodeList xml2 = xmlData.GetElementsByTagName("artifact");
+		XmlNodeList tableArtifacts = xmlData.GetElementsByTagName("artifact");
 
 		// Saved fields are read by child position (2 category, 3 influence, 5 symbol, 6
 		// description, 9 cost, 11 level, 12 optional info), so reordering the saved children
@@ -114,7 +114,7 @@ public class ArtifactItem : IData {
 
 		// id is used as a position in the bundled artifact list, so ids must follow that file's
 		// order from 0.
-		effectQuantity = float.Parse(xml2.Item(id).FirstChild.InnerText, System.Globalization.CultureInfo.InvariantCulture);
+		effectQuantity = float.Parse(tableArtifacts.Item(id).FirstChild.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 		expressionSymbol = xmlNodes.Item(0).ChildNodes.Item(5).InnerText;
 		effectDescription = xmlNodes.Item(0).ChildNodes.Item(6).InnerText;
 
@@ -124,11 +124,11 @@ public class ArtifactItem : IData {
 
 		upgradeCost = int.Parse(xmlNodes.Item(0).ChildNodes.Item(9).InnerText);
 
-		baseDPS = int.Parse(xml2.Item(id).FirstChild.Attributes["basedps"].Value);
+		baseDPS = int.Parse(tableArtifacts.Item(id).FirstChild.Attributes["basedps"].Value);
 		currentDPS = baseDPS * currentLvl;
 
 		// A maxlevel value that is not an integer becomes -1.
-		if (!int.TryParse(xml2.Item(id).FirstChild.Attributes["maxlevel"].Value, out maxLvl))
+		if (!int.TryParse(tableArtifacts.Item(id).FirstChild.Attributes["maxlevel"].Value, out maxLvl))
 		{
 			maxLvl = -1;
 		}
@@ -153,9 +153,9 @@ public class ArtifactItem : IData {
 
 		foreach (XmlNode node in xmlNodes)
 		{
-			XmlNodeList ns2 = node.ChildNodes;
+			XmlNodeList childNodes = node.ChildNodes;
 
-			foreach (XmlNode n in ns2)
+			foreach (XmlNode n in childNodes)
 			{
 				switch (n.Name)
 				{

@@ -133,9 +133,9 @@ public class BackEndManager : MonoBehaviour {
             StoreServiceInit();
     }
 
-    public delegate void OnVCSubtractedEvent(string str);
+    public delegate void OnVCModifiedEvent(string str);
 
-    public static event OnVCSubtractedEvent OnVCModified;
+    public static event OnVCModifiedEvent OnVCModified;
     public static void SendEventVirtualCurrencyModified()
     {
         if (OnVCModified != null)

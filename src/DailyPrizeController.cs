@@ -110,13 +110,13 @@ public class DailyPrizeController : MonoBehaviour
         {
             lastRewardTime = DateTime.ParseExact(saveTime, FMT, CultureInfo.InvariantCulture);
 
-            TimeSpan diff1 = timer - lastRewardTime;
-            Debug.Log("[DPC] Last claim was " + (long)diff1.TotalHours + " hours ago.");
+            TimeSpan diff = timer - lastRewardTime;
+            Debug.Log("[DPC] Last claim was " + (long)diff.TotalHours + " hours ago.");
 
             //Intervalo en días
-            int days = (int)((Math.Abs(diff1.TotalHours)) / 24);
+            int days = (int)((Math.Abs(diff.TotalHours)) / 24);
 
-            Debug.Log("[DPC] Minutes passed: " + days);
+            Debug.Log("[DPC] Days passed: " + days);
             if (days < 1)//Ya se cogió hoy
             {
                 availableReward = 0;
