@@ -85,7 +85,7 @@ public class NotificationsController : MonoBehaviour, IData {
 	/// </summary>
 	private void RemovePreviousNotification(string id, string type) {
 		try {
-			string requestString = notificationsURL + id + "?app_id=YOUR_ONESIGNAL_APP_ID";
+			string requestString = notificationsURL + id + "?app_id=" + appID;
 			WebRequest request = WebRequest.Create(requestString);
 			request.Method = "DELETE";
 			HttpWebResponse response = (HttpWebResponse)request.GetResponse();
@@ -121,7 +121,7 @@ public class NotificationsController : MonoBehaviour, IData {
 					if (notificationID_Warehouse !=  string.Empty) {						
 						// When a warehouse reminder was still stored, the warehouse is topped up
 						// to 5 boxes. For example, 2 boxes means 3 are added.
-						int warehouseSpaceToBeFilled = 5 - Warehouse.currentBoxes;
+						int warehouseSpaceToBeFilled = Warehouse.MAX_BOXES - Warehouse.currentBoxes;
 
 						for (int i = 0; i < warehouseSpaceToBeFilled; i++) {
 							Warehouse.AddBox();
@@ -146,7 +146,7 @@ public class NotificationsController : MonoBehaviour, IData {
 	private void SetWarehouseFullNotification() {
 		// Each missing box adds one hour to the delay. For example, 2 boxes means a reminder in 3
 		// hours. A full warehouse skips straight to the 3-day reminder.
-		int warehouseSpaceToBeFilled = 5 - Warehouse.currentBoxes;
+		int warehouseSpaceToBeFilled = Warehouse.MAX_BOXES - Warehouse.currentBoxes;
 
 		if (warehouseSpaceToBeFilled > 0) {
 
@@ -246,7 +246,7 @@ public class NotificationsController : MonoBehaviour, IData {
 		Warehouse.OnWarehouseReadyEvent -= AddBoxesToWarehouse;
 
 		// This fills the warehouse to 5 boxes. If it already holds 5 or more, nothing is added.
-		int warehouseSpaceToBeFilled = 5 - Warehouse.currentBoxes;
+		int warehouseSpaceToBeFilled = Warehouse.MAX_BOXES - Warehouse.currentBoxes;
 		for (int i = 0; i < warehouseSpaceToBeFilled; i++) {
 			Warehouse.AddBox();
 		}

@@ -9,7 +9,7 @@ public class Warehouse : MonoBehaviour, IData
 	public delegate void WarehouseReady();
 	public static event WarehouseReady OnWarehouseReadyEvent;
 
-	const int MAX_BOXES = 5;
+	public const int MAX_BOXES = 5;
 
 	public static int currentBoxes = 0;
 
